@@ -32,7 +32,7 @@ public class MapHighlight : DefHighlight
 			}
 		}
 		
-		if (manager == null || manager.curMode == LevelManager.GameMode.onPause)
+		if (manager == null || manager.curMode == LevelManager.GameMode.def)
 		{
 			if (shouldBeShown)
 			{

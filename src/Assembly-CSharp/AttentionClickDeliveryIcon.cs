@@ -20,7 +20,7 @@ public class AttentionClickDeliveryIcon : AbstractAttentionIcon
 	{
 		base.Update();
 
-		if (manager.curMode == LevelManager.Mode.delivery)
+		if (manager.curMode == LevelManager.GameMode.def)
 		{
 			if (market.NeededDelivery 
 				&& !market.showNegativeInfoPan

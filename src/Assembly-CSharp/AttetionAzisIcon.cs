@@ -14,7 +14,7 @@ public class AttetionAzisIcon : AbstractAttentionIcon
 	{
 		base.Update();
 
-		if (manager.curMode == LevelManager.Mode.delivery)
+		if (manager.curMode == LevelManager.GameMode.def)
 		{
 			if (!market.highlight.IsSelected)
 			{

@@ -151,7 +151,7 @@ public class BulidPowerPlantIcon : AbstractHouseIcon
 
     void OnMouseOver()
     {
-        if (manager.curMode == LevelManager.GameMode.normal && !pp.orderedConstruction && infoPanGO == null && infoPanPos != null)
+        if (manager.curMode == LevelManager.GameMode.def && !pp.orderedConstruction && infoPanGO == null && infoPanPos != null)
         {
             infoPanGO = CommonActs.InstantiateInfoPan(infoPanPos, pp.gameObject);
             if (infoPanGO)

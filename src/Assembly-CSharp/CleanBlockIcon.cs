@@ -225,7 +225,7 @@ public class CleanBlockIcon : AbstractHouseIcon
 
     void OnMouseEnter()
     {
-        if (manager.curMode == LevelManager.GameMode.normal && !IsOrderedCleaning() && infoPanGO == null && infoPanPos != null)
+        if (manager.curMode == LevelManager.GameMode.def && !IsOrderedCleaning() && infoPanGO == null && infoPanPos != null)
         {
             infoPanGO = CommonActs.InstantiateInfoPan(infoPanPos, blockWP.gameObject);
             InfoPan infoPan = infoPanGO.GetComponent<InfoPan>();

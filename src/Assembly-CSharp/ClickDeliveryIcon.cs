@@ -137,7 +137,7 @@ public class ClickDeliveryIcon : MonoBehaviour
                         }
                     }
 
-                    if (manager.curMode == LevelManager.GameMode.normal)
+                    if (manager.curMode == LevelManager.GameMode.def)
                     {
                         renderer.material = shinyMat;
                         gameObject.layer = 0;
@@ -192,7 +192,7 @@ public class ClickDeliveryIcon : MonoBehaviour
             restoreIcon();
         }
 
-        if (manager.curMode != LevelManager.GameMode.normal && pathDeliveryRendered)
+        if (manager.curMode != LevelManager.GameMode.def && pathDeliveryRendered)
         {
             OnMouseExit();
         }

@@ -31,7 +31,7 @@ public class DynamiteIcon : MonoBehaviour {
 			infoPanTimer = 0;
 		}
 		
-		if(manager.curMode == LevelManager.Mode.delivery)
+		if(manager.curMode == LevelManager.GameMode.def)
 		{
 			if(highlight.IsSelected)
 				gameObject.layer = 0;

@@ -31,7 +31,7 @@ public class MarketClickDeliveryIcon : MonoBehaviour {
     void Update()
     {
 		
-        if (manager.curMode == LevelManager.Mode.delivery)
+        if (manager.curMode == LevelManager.GameMode.def)
         {
             if (market.NeededDelivery &&
                 hightlight.IsSelected ||

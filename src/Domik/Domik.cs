@@ -94,7 +94,7 @@ public class Domik : MonoBehaviour {
             manager = CommonActs.GetManager(this);
         }
 
-        if (manager.curMode == LevelManager.GameMode.viewBusinessman && isSelected) {
+        if (manager.curMode == LevelManager.GameMode.def && isSelected) {
             OnWaySelectEnd();
         }
         if (ServingCourier && status == DomikStatuses.haveNeed) {
@@ -313,7 +313,7 @@ public class Domik : MonoBehaviour {
             if (!isSelected) {
                 OnWaySelectStart();
             }
-        } else if (enabled && manager.curMode == LevelManager.GameMode.viewBusinessman) {
+        } else if (enabled && manager.curMode == LevelManager.GameMode.def) {
             if (!isSelected) {
                 OnSelectStart();
             }

@@ -91,7 +91,7 @@ public class House : MonoBehaviour {
 		           || status == HouseStates.fullyUpgraded) {
 			
 			if (!utilityChargeReady && !utilityChargeIconClicked && !utilityChargeCourierSend) {
-				if(manager.curMode==LevelManager.GameMode.viewBusinessman){
+				if(manager.curMode==LevelManager.GameMode.def){
 					utilityChargeTimer += Time.deltaTime;
 				}
 				if (utilityChargeTimer >= utilityChargeTime) {

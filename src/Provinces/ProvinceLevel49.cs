@@ -50,7 +50,7 @@ public class ProvinceLevel49 : AbstractLevel {
     }
 
     private bool MissionBridges() {
-        foreach (var bridge in this.bridges) if (bridge.status != BrokenBridge.States.normal) return false;
+        foreach (var bridge in this.bridges) if (bridge.status != BrokenBridge.BrokenBridgeStatuses.repaired) return false;
 
         manager.dialog.missions[0].MarkAsDone();
         return true;

@@ -48,7 +48,7 @@ public class ProvinceLevel54 : AbstractLevel {
     private bool Mission1() {
         foreach (var t in wt)
         {
-            if (t.status == WaterTank.States.empty) {
+            if (t.status == WaterTank.WaterTankStatuses.unbuilt) {
                 return false;
             }
         }
@@ -59,7 +59,7 @@ public class ProvinceLevel54 : AbstractLevel {
     private bool Mission2() {
         foreach (var m in wm)
         {
-            if (m.currentState == Watermill.States.stopped) {
+            if (m.currentState == Watermill.States.IsBroken) {
                 return false;
             }
         }

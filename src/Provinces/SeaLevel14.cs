@@ -50,7 +50,7 @@ public class SeaLevel14 : AbstractLevel
 
 	bool Mission1()
 	{
-		if (this.pp.status == PowerPlant.PowerPlantStatuses.unbuilt)
+		if (this.pp.status != PowerPlant.PowerPlantStatuses.unbuilt)
 		{
 			manager.dialog.missions[0].MarkAsDone();
 		    var player = BasePlayer.Instance.ActivePlayer;

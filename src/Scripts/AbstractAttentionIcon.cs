@@ -18,7 +18,7 @@ public abstract class AbstractAttentionIcon : MonoBehaviour
 		if (!workingAtTurtorial && manager.dialog.IsTurtorial)
 			gameObject.layer = 8;
 		
-		if (manager.curMode == LevelManager.GameMode.normal)
+		if (manager.curMode == LevelManager.GameMode.def)
 		{
 			if (gameObject.layer == 0)
 			{

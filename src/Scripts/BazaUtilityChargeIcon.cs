@@ -16,7 +16,7 @@ public class BazaUtilityChargeIcon : AbstractHouseIcon {
 	
 	void Update () 
 	{
-		if (manager.curMode == LevelManager.GameMode.normal)
+		if (manager.curMode == LevelManager.GameMode.def)
 		{
 			if (baza.utilityChargeGetingStarted)
 			{

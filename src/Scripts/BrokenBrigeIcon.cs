@@ -181,7 +181,7 @@ public class BrokenBrigeIcon : AbstractHouseIcon {
 
 	void OnMouseEnter()
 	{
-		if (manager.curMode == LevelManager.GameMode.normal) //will work only if there is no other windows
+		if (manager.curMode == LevelManager.GameMode.def) //will work only if there is no other windows
 		{
 			if (brige.status == BrokenBridge.BrokenBridgeStatuses.broken && infoPanGO == null && infoPanPos != null)
 			{

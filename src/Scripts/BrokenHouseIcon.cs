@@ -50,10 +50,10 @@ public class BrokenHouseIcon : AbstractHouseIcon
 		{
 			if (house.highlight.IsSelected || house.stateSwitcher.orderedConstruction)
 			{
-				if (house.status == House.HouseStates.broken || house.status == House.HouseStates.ordered)
+				if (house.status == House.HouseStates.broken || house.status == House.HouseStates.unbuilt)
 				{
 					/// checking enough resources
-					if (house.status == House.HouseStates.ordered)
+					if (house.status == House.HouseStates.unbuilt)
 					{
 						defaultMat = buildMat;
 						inaccessibleMat = buildDarkMat;
@@ -84,7 +84,7 @@ public class BrokenHouseIcon : AbstractHouseIcon
 
 						}
 
-					if (manager.curMode == LevelManager.GameMode.normal)
+					if (manager.curMode == LevelManager.GameMode.def)
 					{
 						progressBar.layer = 0;
 						IconOn();
@@ -171,7 +171,7 @@ public class BrokenHouseIcon : AbstractHouseIcon
 			}
 			else
 			{
-				if (house.status == House.HouseStates.ordered &&
+				if (house.status == House.HouseStates.unbuilt &&
 				    !baza.AssignWorkersToRepair(thStateswitcher.thisWP, manager.houseBuildWorkers, manager.houseBuildOrePrice, manager.houseBuildGoldPrice))
 				{
 					thStateswitcher.orderedConstruction = false;
@@ -197,7 +197,7 @@ public class BrokenHouseIcon : AbstractHouseIcon
 
 	void OnMouseEnter()
 	{
-		if (manager.curMode == LevelManager.GameMode.normal && !house.stateSwitcher.orderedConstruction) //will work only if there is no other windows
+		if (manager.curMode == LevelManager.GameMode.def && !house.stateSwitcher.orderedConstruction) //will work only if there is no other windows
 		{
 			if (infoPanGO == null && infoPanPos != null)
 			{
@@ -217,7 +217,7 @@ public class BrokenHouseIcon : AbstractHouseIcon
 						}
 						else
 						{
-							if (house.status == House.HouseStates.ordered)
+							if (house.status == House.HouseStates.unbuilt)
 							{
 								infoPan.gold = manager.houseBuildGoldPrice;
 								infoPan.goldPlus = false;

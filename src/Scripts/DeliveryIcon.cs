@@ -37,7 +37,7 @@ public class DeliveryIcon : MonoBehaviour
 								|| house.status == House.HouseStates.elUpgraded
 								|| house.status == House.HouseStates.fullyUpgraded) {
 								if (deliveriesManager.status == DeliveriesManager.DeliveriesManagerStatuses.haveNeed) {
-										if (manager.curMode == LevelManager.GameMode.usual) {
+										if (manager.curMode == LevelManager.GameMode.def) {
 												gameObject.layer = 0;
 												animateIcon ();
 										}

@@ -57,14 +57,14 @@ public class ElUpgradeIcon : AbstractHouseIcon
 			Destroy(infoPanGO);
 			infoPanTimer = 0;
 		}
-		if (manager.curMode == LevelManager.GameMode.usual || manager.curMode == LevelManager.GameMode.dialogPause) {
+		if (manager.curMode == LevelManager.GameMode.def || manager.curMode == LevelManager.GameMode.dialogPause) {
 						if (house.highlight.IsSelected) {
 								for (int i = 0; i < house.powerPlants.Count; i++) {
 										PowerPlant pp = house.powerPlants [i];
 										if (pp == null) {
 												house.powerPlants.RemoveAt (i);
 												i--;
-										} else if (pp.status == PowerPlant.PowerPlantStatus.work) {
+										} else if (pp.status == PowerPlant.PowerPlantStatuses.ready) {
 												hasPowerPlant = true;
 												break;
 										
@@ -217,7 +217,7 @@ public class ElUpgradeIcon : AbstractHouseIcon
 
 	void OnMouseEnter() {
 		hovered = true;
-		if (manager.curMode == LevelManager.GameMode.usual) {
+		if (manager.curMode == LevelManager.GameMode.def) {
 			if (!ss.orderedConstruction || (gameObject.layer == 0 && (cantBeClicked || !wayClear))) {
 				if (infoPanGO == null && (infoPanPos != null)) {
 					infoPanGO = CommonActs.InstantiateInfoPan(infoPanPos, base.gameObject);

@@ -23,7 +23,7 @@ public class GiftIcon : MonoBehaviour
 	
 	void Update ()
 	{
-		if (hasGift && manager.curMode == LevelManager.GameMode.usual) {
+		if (hasGift && manager.curMode == LevelManager.GameMode.def) {
 			Show ();
 		} else {
 			Hide ();

@@ -176,7 +176,7 @@ public abstract class AbstractLevel : MonoBehaviour
     {
         foreach (House house in houses)
         {
-            if (house.status == House.HouseStates.damaged || house.status == House.HouseStates.broken)
+            if (house.status == House.HouseStates.unbuilt || house.status == House.HouseStates.broken)
             { manager.dialog.missions[mission_number].MarkAsUndone(); return false; }
         }
         manager.dialog.missions[mission_number].MarkAsDone(); return true;
@@ -187,7 +187,7 @@ public abstract class AbstractLevel : MonoBehaviour
         int repairedCount = 0;
         foreach (House house in houses)
         {
-            if (house.status != House.HouseStates.damaged && house.status != House.HouseStates.broken)
+            if (house.status != House.HouseStates.unbuilt && house.status != House.HouseStates.broken)
             {
                 repairedCount++;
             }
@@ -220,7 +220,7 @@ public abstract class AbstractLevel : MonoBehaviour
             housesLocal = new List<House>();
             foreach (House house in houses)
             {
-                if (house.status == House.HouseStates.damaged)
+                if (house.status == House.HouseStates.unbuilt)
                 {
                     housesLocal.Add(house);
                 }
@@ -229,7 +229,7 @@ public abstract class AbstractLevel : MonoBehaviour
         int repairedCount = 0; ;
         foreach (House house in housesLocal)
         {
-            if (house.status != House.HouseStates.damaged && house.status != House.HouseStates.broken)
+            if (house.status != House.HouseStates.unbuilt && house.status != House.HouseStates.broken)
             {
                 repairedCount++;
             }

@@ -24,7 +24,7 @@ public class BrokenWaterTankIcon : AbstractHouseIcon {
 	// Update is called once per frame
 	void Update () {
 		if(highlight.IsSelected){
-			if(wt.status == WaterTank.WaterTankStatuses.needReapair)
+			if(wt.status == WaterTank.WaterTankStatuses.unbuilt)
 			{
                 if (!wt.orderedConstruction && !wt.isConstructing)
                 {
@@ -131,7 +131,7 @@ public class BrokenWaterTankIcon : AbstractHouseIcon {
     }
     void OnMouseOver()
     {
-        if (manager.curMode == LevelManager.GameMode.game && !wt.orderedConstruction && infoPanGO == null && infoPanPos != null)
+        if (manager.curMode == LevelManager.GameMode.def && !wt.orderedConstruction && infoPanGO == null && infoPanPos != null)
         {
             infoPanGO = CommonActs.InstantiateInfoPan(infoPanPos, wt.gameObject);
             if (infoPanGO)

@@ -184,7 +184,7 @@ public class Worker : MonoBehaviour
 
         switch (manager.curMode)
         {
-            case LevelManager.GameMode.Gameplay:
+            case LevelManager.GameMode.def:
             {
                 if (isPaused)
                 {

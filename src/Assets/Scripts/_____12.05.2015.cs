@@ -84,7 +84,7 @@ public class Baza : MonoBehaviour {
 				mailDeliveryNotFreeHouses[i].status != House.HouseStates.elUpgraded &&
 				mailDeliveryNotFreeHouses[i].status != House.HouseStates.waterUpgraded &&
 				mailDeliveryNotFreeHouses[i].status != House.HouseStates.fullyUpgraded &&
-				mailDeliveryNotFreeHouses[i].GetComponent<DeliveriesManager>().status == DeliveriesManager.DeliveriesManagerStatuses.free)
+				mailDeliveryNotFreeHouses[i].GetComponent<DeliveriesManager>().status == DeliveriesManager.DeliveriesManagerStatuses.defaultStatus)
 			{
 				mailDeliveryFreeHouses.Add(mailDeliveryNotFreeHouses[i]);
 				mailDeliveryNotFreeHouses.RemoveAt(i);
@@ -145,7 +145,7 @@ public class Baza : MonoBehaviour {
 	void Update() {
 		timerBetweenCharactersGoOut += Time.deltaTime;
 		if(timerBetweenCharactersGoOut >= timeBetweenCharactersGoOut && charactersQueue.Count > 0 &&
-			manager.curMode == LevelManager.GameMode.ShowDis) 
+			manager.curMode == LevelManager.GameMode.def) 
 		{
 			GameObject character = charactersQueue[0];			
 			var worker = character.GetComponent<Worker>();
@@ -427,7 +427,7 @@ public class Baza : MonoBehaviour {
 		if (courierGO != null) {
 			var comp = courierGO.GetComponent<Courier>();
 			if (comp == null) {
-				comp = courierGO.AddComponent("Begunok") as Courier;
+				comp = courierGO.AddComponent("Courier") as Courier;
 			}
 			comp.enabled = true;
 			comp.baza = this.GetComponent<Waypoint2>();
@@ -536,7 +536,7 @@ public class Baza : MonoBehaviour {
 				var comp = couriersOutside[i].GetComponent<Courier>();
 				if (comp._PersStatus == Courier.PersStatus.Waiting || comp._PersStatus == Courier.PersStatus.GoBack)
 				{
-					if (comp.cargo == Courier.PossibleCargo.nothing)
+					if (comp.cargo == Courier.PossibleCargo.none)
 					{
 						result.Add(couriersOutside[i]);
 					}
@@ -942,7 +942,7 @@ public class Baza : MonoBehaviour {
 		{
 			var curHouse = mailDeliveryNotFreeHouses[i];
 			var dm = curHouse.GetComponent<DeliveriesManager>();
-			if (curHouse.status == House.HouseStates.simple && dm.status == DeliveriesManager.DeliveriesManagerStatuses.free && !curHouse.stateSwitcher.orderedConstruction && dm.ReadyToMail)
+			if (curHouse.status == House.HouseStates.simple && dm.status == DeliveriesManager.DeliveriesManagerStatuses.defaultStatus && !curHouse.stateSwitcher.orderedConstruction && dm.ReadyToMail)
 			{
 				mailDeliveryFreeHouses.Add(curHouse);
 				mailDeliveryNotFreeHouses.Remove(curHouse);

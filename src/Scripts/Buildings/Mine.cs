@@ -271,7 +271,7 @@ public class Mine:AbstractWorkerAssignableBuilding
 		if(wss.ShowWay(wayToTarget, WayShowingSystem.WayType.simple, out tr))
 		{
 			tr.Destroy();
-			if ( oreChunksStoring <= maxOreChunksStoring )
+			if ( oreChunksStoring < maxOreChunksStoring )
 			{
 				if ( baza.AssignWorkerToMine(GetComponent<Waypoint2>()))
 				{

@@ -12,7 +12,7 @@ public class BazaHighlight : DefHighlight
         }
         Baza baza = gameObject.GetComponent<Baza>();
         if (!baza.utilityChargeGetingStarted) {
-            if (canBeSelected && manager.curMode == LevelManager.UserModes.Select) {
+            if (canBeSelected && manager.curMode == LevelManager.GameMode.def) {
                 isSelected = true;
                 BaseAudioSystem.Instance.PlaySound(BaseAudioSystem.SoundSamples.Click, true);
             }

@@ -74,7 +74,7 @@ public class DefHighlight : AbstractHighlight
     protected virtual void Update()
     {
         ShouldBeUnselected();
-        if (manager == null || manager.curMode == LevelManager.UserModes.Select) {
+        if (manager == null || manager.curMode == LevelManager.GameMode.def) {
             if (isSelected) {
                 if (highlightSprite.renderer.material.shader == u_tr || highlightSprite.renderer.material.shader == u_tr_c) {
                     Appear();
@@ -114,14 +114,14 @@ public class DefHighlight : AbstractHighlight
     protected virtual void OnMouseDown()
     {
         if (canBeSelected) {
-            if (manager == null || manager.curMode == LevelManager.UserModes.Select) {
+            if (manager == null || manager.curMode == LevelManager.GameMode.def) {
                 isSelected = true;
                 BaseAudioSystem.Instance.PlaySound(BaseAudioSystem.SoundSamples.Click, true);
                 House house;
                 if ((house = GetComponent<House>()) != null) {
                     if (house.status == House.HouseStates.broken) {
                         BaseAudioSystem.Instance.PlaySound(BaseAudioSystem.SoundSamples.HouseBroken);
-                    } else if (house.status != House.HouseStates.underRepair) {
+                    } else if (house.status != House.HouseStates.unbuilt) {
                         BaseAudioSystem.Instance.PlaySound(BaseAudioSystem.SoundSamples.HouseSimple);
                     }
                 } else if (GetComponent<Market>() != null) {

@@ -57,7 +57,7 @@ public class HouseHighlight : DefHighlight
     protected override void Update()
     {
         base.Update();
-        if ((manager.curMode == LevelManager.UserModes.Select)) {
+        if ((manager.curMode == LevelManager.GameMode.def)) {
             if (showElectroHighlight) {
                 ShowElectroHighliht();
             } else if (showWaterHighlight) {

@@ -64,7 +64,7 @@ public class WaterUpgradeIcon : AbstractHouseIcon
 		void Update ()
 		{
 			if (collider.enabled == false && hasWaterTank && house.status != House.HouseStates.broken &&
-					house.status != House.HouseStates.destroyed) 
+					house.status != House.HouseStates.unbuilt) 
 			{
 				collider.enabled = true;
 			}
@@ -85,11 +85,11 @@ public class WaterUpgradeIcon : AbstractHouseIcon
 				infoPanTimer = 0;
 			}
 			
-			if (manager.curMode == LevelManager.GameMode.normal || manager.curMode == LevelManager.GameMode.dialogPause) 
+			if (manager.curMode == LevelManager.GameMode.def || manager.curMode == LevelManager.GameMode.dialogPause) 
 			{
 				if (house.highlight.IsSelected &&
 					(house.highlight.IsSpecialHighlight || 
-					(house.status != House.HouseStates.broken && house.status != House.HouseStates.destroyed))) 
+					(house.status != House.HouseStates.broken && house.status != House.HouseStates.unbuilt))) 
 				{
 					for (int i = 0; i < house.waterTanks.Count; i++) 
 					{
@@ -136,7 +136,7 @@ public class WaterUpgradeIcon : AbstractHouseIcon
 				else
 				if (ss.currentState == House.HouseStates.simple ||
 						ss.currentState == House.HouseStates.elUpgraded ||
-						ss.currentState == House.HouseStates.destroyed ||
+						ss.currentState == House.HouseStates.unbuilt ||
 						ss.currentState == House.HouseStates.broken) 
 				{
 					if (showWaterIconTransparent)
@@ -262,7 +262,7 @@ public class WaterUpgradeIcon : AbstractHouseIcon
 		{
 			hovered = true;
 		
-			if (manager.curMode == LevelManager.GameMode.normal) 
+			if (manager.curMode == LevelManager.GameMode.def) 
 			{
 				if (ss.orderedConstruction == false ||
 						(gameObject.layer == LayerMask.NameToLayer ("Default") && 

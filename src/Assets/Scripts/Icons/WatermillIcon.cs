@@ -29,7 +29,7 @@ public class WatermillIcon : AbstractHouseIcon {
 		progressBar.layer = LayerMask.NameToLayer ("def");
 		okIcon.layer = LayerMask.NameToLayer ("def");
 		
-		if (manager.curMode == LevelManager.GameMode.normal) 
+		if (manager.curMode == LevelManager.GameMode.def) 
 		{
 			if (watermill.currentState == Watermill.States.IsBroken || 
 					watermill.currentState == Watermill.States.IsBuildArea) 
@@ -51,7 +51,7 @@ public class WatermillIcon : AbstractHouseIcon {
 					}
 				}
 				
-				if (highlight.IsSelected && wss.currentState == WatermillStatusSwitcher.States.ready) 
+				if (highlight.IsSelected && wss.currentState == WatermillStatusSwitcher.States.doingNothing) 
 				{
 					IconOn();
 				}
@@ -166,9 +166,9 @@ public class WatermillIcon : AbstractHouseIcon {
 
 	void OnMouseOver()
 	{
-		if (manager.curMode == LevelManager.GameMode.normal)
+		if (manager.curMode == LevelManager.GameMode.def)
 		{
-			if (watermill.switcher.currentState == WatermillStatusSwitcher.States.ready &&
+			if (watermill.switcher.currentState == WatermillStatusSwitcher.States.doingNothing &&
 					infoPanGO == null && infoPanPos != null)
 			{
 				infoPanGO = CommonActs.InstantiateInfoPan (infoPanPos, watermill.gameObject);

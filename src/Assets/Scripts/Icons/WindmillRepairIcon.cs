@@ -38,7 +38,7 @@ public class WindmillRepairIcon : AbstractHouseIcon
 		
 		void Update ()
 		{
-			if (manager.curMode == LevelManager.GameMode.normal) 
+			if (manager.curMode == LevelManager.GameMode.def) 
 			{
 				if (!wss.isBuild)
 				{
@@ -158,7 +158,7 @@ public class WindmillRepairIcon : AbstractHouseIcon
 		
 		void OnMouseOver()
 		{
-			if (manager.curMode == LevelManager.GameMode.normal)
+			if (manager.curMode == LevelManager.GameMode.def)
 			{
 				if (wss.OrderedConstruction == false &&
 					infoPanGO == null && infoPanPos != null)

@@ -23,7 +23,7 @@ public class WorkroomIcon : MonoBehaviour
 	
 	void Update ()
 	{
-		if (workroom.ordered == false && highlight.IsSelected && manager.curMode == LevelManager.GameMode.normal) 
+		if (workroom.ordered == false && highlight.IsSelected && manager.curMode == LevelManager.GameMode.def) 
 		{
 			gameObject.layer = LayerMask.NameToLayer ("Default");
 		}

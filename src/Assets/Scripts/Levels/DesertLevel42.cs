@@ -6,7 +6,7 @@ public class DesertLevel42 : AbstractLevel {
 
 	protected override void Update ()
 	{
-		if(manager.curMode == LevelManager.GameMode.playMode){
+		if(manager.curMode == LevelManager.GameMode.def){
 			bool m0 = MissionBuild( 0 , lightningAttractor );
 			if(m0){
 				if(decorations == null){

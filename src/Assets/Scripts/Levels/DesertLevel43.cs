@@ -7,7 +7,7 @@ public class DesertLevel43 : AbstractLevel {
 
 	protected override void Update ()
 	{
-		if(manager.curMode == LevelManager.GameMode.playMode){
+		if(manager.curMode == LevelManager.GameMode.def){
 			bool m0 = MissionRepair( 0 );
 			bool m1 = MissionWaterUpgrade( 1 );
 			bool m2 = MissionBuild( 2, airport );

@@ -102,7 +102,7 @@ public class ProvinceLevel02 : AbstractLevel
             d4sh = true;
         }
 
-        if (manager.curMode == LevelManager.GameMode.playMode)
+        if (manager.curMode == LevelManager.GameMode.def)
         {
             if (!m1) m1 = EarnOre( 0 );
             m2 = MissionSellOre();

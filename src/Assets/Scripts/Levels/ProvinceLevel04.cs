@@ -91,7 +91,7 @@ public class ProvinceLevel04 : AbstractLevel {
                 foreach(GameObject minerGO in baza.workersOutside)
                 {
                     Worker worker = minerGO.GetComponent<Worker>();
-                    if(worker != null && worker.status == Worker.Statuses.waitingAtLocation)
+                    if(worker != null && worker.status == Worker.WorkerStatus.Waiting)
                     {
                         worker.GoBack();
                     }

@@ -19,7 +19,7 @@ public class ProvinceLevel07 : AbstractLevel {
 
     protected override void Update()
     {
-        if (manager.curMode == LevelManager.GameMode.playMode)
+        if (manager.curMode == LevelManager.GameMode.def)
         {
             bool m0 = Mission1();
             bool m1 = Mission2();
@@ -55,7 +55,7 @@ public class ProvinceLevel07 : AbstractLevel {
 
 	bool Mission1()
 	{
-		if (watermill.currentState != Watermill.WatermillState.stop)
+		if (watermill.currentState != Watermill.States.IsBroken)
 		{
 			manager.dialog.missions[0].MarkAsDone();
 			return true;

@@ -92,7 +92,7 @@ public class ProvinceLevel08 : AbstractLevel {
         }
 
 
-		if (manager.curMode == LevelManager.GameMode.playMode)
+		if (manager.curMode == LevelManager.GameMode.def)
         {
             m2 = MissionWaterUpgrade(1, 3);
             m1 = Mission1();

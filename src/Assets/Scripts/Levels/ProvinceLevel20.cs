@@ -18,7 +18,7 @@ public class ProvinceLevel20 : AbstractLevel {
 	
 	protected override void Update()
     {
-        if (manager.curMode == LevelManager.GameMode.playMode)
+        if (manager.curMode == LevelManager.GameMode.def)
         {
             if (!m1) m1 = Mission1();
             if (!m2) m2 = MissionWaterUpgrade(1, 4);

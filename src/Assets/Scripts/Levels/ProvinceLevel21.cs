@@ -14,7 +14,7 @@ public class ProvinceLevel21 : AbstractLevel {
 	
 	protected override void Update()
 	{
-        if (manager.curMode == LevelManager.GameMode.playMode)
+        if (manager.curMode == LevelManager.GameMode.def)
         {
             if (!m1) m1 = EarnGold(0);
             if (!m2) m2 = HireCouriers(1, 4);

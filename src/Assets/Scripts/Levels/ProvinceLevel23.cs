@@ -10,7 +10,7 @@ public class ProvinceLevel23 : AbstractLevel {
 	
 	protected override void Update()
 	{
-		if (manager.curMode == LevelManager.GameMode.playMode)
+		if (manager.curMode == LevelManager.GameMode.def)
         {
             bool m0 = EarnOre(0);
             bool m1 = MissionWaterUpgrade(1 , 3);

@@ -7,7 +7,7 @@ public class ProvinceLevel24 : AbstractLevel {
 
 	protected override void Update()
 	{
-		if (manager.curMode == LevelManager.GameMode.playMode)
+		if (manager.curMode == LevelManager.GameMode.def)
             {
 				bool m0 = Mission1();
 				bool m1 = Mission2();

@@ -27,7 +27,7 @@ public class ProvinceLevel25 : AbstractLevel
 	
 	protected override void Update()
 	{
-		if (manager.curMode == LevelManager.GameMode.playMode)
+		if (manager.curMode == LevelManager.GameMode.def)
         {
 			bool m0 = Mission1();
             bool m1 = MissionWaterUpgrade(1 , 3);

@@ -9,7 +9,7 @@ public class ProvinceLevel27 : AbstractLevel
 
     protected override void Update()
     {
-		if (manager.curMode == LevelManager.GameMode.playMode)
+		if (manager.curMode == LevelManager.GameMode.def)
         {
             if (!m1) m1 = MissionRepair(0);
             if (!m2) m2 = MissionWaterUpgrade(1);

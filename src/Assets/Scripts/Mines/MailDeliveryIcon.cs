@@ -48,7 +48,7 @@ public class MailDeliveryIcon : MonoBehaviour {
 										infoPanTimer = 0;
 								}
 						
-								if (manager.curMode == GameMode.Mode.basic) {
+								if (manager.curMode == LevelManager.GameMode.def) {
 										if ((house.highlight.IsSelected || (ordered && hovered)) && deliveriesManager.ReadyToMail && deliveriesManager.status == DeliveriesManager.DeliveriesManagerStatuses.haveMail && deliveriesManager.recieverDM != null && !deliveriesManager.recieverDM.MailCourierSend
 												&& (house.status == House.HouseStates.simple || house.status == House.HouseStates.elUpgraded || house.status == House.HouseStates.fullyUpgraded || house.status == House.HouseStates.waterUpgraded)) {
 												gameObject.layer = 0;

@@ -66,7 +66,7 @@ public class MineIcon : MonoBehaviour {
 					else
 							renderer.material = moneyIconMat;
 
-					if (manager.curMode == GameMode.Mode.basic) {
+					if (manager.curMode == LevelManager.GameMode.def) {
 							
 							if (mine.showMineIcon && mine.status == Mine.Status.production) {
 									

@@ -26,7 +26,7 @@ public class MineRepairIcon : AbstractHouseIcon {
 		}
 	
 		void Update() {
-				if (manager.curMode == GameMode.Mode.basic && !mine.isBuild) {
+				if (manager.curMode == LevelManager.GameMode.def && !mine.isBuild) {
 						if (highlight.IsSelected && !mine.mss.OrderedConstruction)
 								IconOn();
 						else if (mine.mss.OrderedConstruction && !mine.mss.IsConstructing) {
@@ -86,7 +86,7 @@ public class MineRepairIcon : AbstractHouseIcon {
 	
 		void OnMouseOver() {
 
-				if ((manager.curMode == GameMode.Mode.basic) && !mine.mss.OrderedConstruction && infoPanGO == null && infoPanPos != null) {
+				if ((manager.curMode == LevelManager.GameMode.def) && !mine.mss.OrderedConstruction && infoPanGO == null && infoPanPos != null) {
 
 										infoPanGO = CommonActs.InstantiateInfoPan(infoPanPos, mine.gameObject);
 

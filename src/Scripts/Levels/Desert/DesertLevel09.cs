@@ -24,7 +24,7 @@ public class DesertLevel09 : AbstractLevel {
 			}
 			if (AllUpgraded) {
 				m2 = true;
-				manager.dialog.missions[1].MarkAsDone();
+				manager.dialog.missions[0].MarkAsDone();
 			} else {
 				m2 = MissionFoodDelivery(0, 3);
 			}

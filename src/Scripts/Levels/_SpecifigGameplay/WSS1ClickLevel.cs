@@ -50,10 +50,10 @@ public class WSS1ClickLevel : MonoBehaviour {
 		if (clickDeliveryDomik.status == DeliveriesManager.DeliveriesManagerStatuses.haveNeedOnce) {
 			clickDeliveryTimeBeforeTimer = 0;
 		}
-		if ((clickDeliveryDomik.status == DeliveriesManager.DeliveriesManagerStatuses.normal) && (manager.curMode == LevelManager.GameMode.def)) {
+		if ((clickDeliveryDomik.status == DeliveriesManager.DeliveriesManagerStatuses.defaultStatus) && (manager.curMode == LevelManager.GameMode.def)) {
 			clickDeliveryTimeBeforeTimer += Time.deltaTime;
 		}
-		if ((clickDeliveryDomik.status == DeliveriesManager.DeliveriesManagerStatuses.normal) && (clickDeliveryTimeBeforeTimer >= clickDeliveryTimeBefore)) {
+		if ((clickDeliveryDomik.status == DeliveriesManager.DeliveriesManagerStatuses.defaultStatus) && (clickDeliveryTimeBeforeTimer >= clickDeliveryTimeBefore)) {
 			clickDeliveryDomik.status = DeliveriesManager.DeliveriesManagerStatuses.haveNeedOnce;
 		}
 	}

@@ -56,7 +56,7 @@ public class MinerIcon : MonoBehaviour
 			isBuild = mine.isBuild;
 		}
 		
-		if (manager.curMode == LevelManager.GameMode.gameMode && isBuild)
+		if (manager.curMode == LevelManager.GameMode.def && isBuild)
 		{
 			gameObject.layer = 0;
 			if (status == MinerIcon.MinerIconStatus.miner && lastStatus != MinerIcon.MinerIconStatus.miner &&

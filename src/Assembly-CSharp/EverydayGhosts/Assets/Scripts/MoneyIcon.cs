@@ -86,7 +86,7 @@ public class MoneyIcon : MonoBehaviour
 		
 		isCharging = house.status == House.HouseStates.waterUpgraded || house.status == House.HouseStates.elUpgraded || house.status == House.HouseStates.fullyUpgraded;
 		
-		if (isCharging && manager.curMode == LevelManager.GameMode.gameMode)
+		if (isCharging && manager.curMode == LevelManager.GameMode.def)
 		{
 			if (house.utilityChargeReady == false)
 			{
@@ -164,7 +164,7 @@ public class MoneyIcon : MonoBehaviour
 	
 	private void BlinkIcon()
 	{
-		if (manager.curMode == LevelManager.GameMode.gameMode)
+		if (manager.curMode == LevelManager.GameMode.def)
 		{
 			appearDisappearTimer += Time.deltaTime;
 			if (appearDisappearTimer >= appearDisappearTime)

@@ -39,11 +39,11 @@ public class OkIcon : MonoBehaviour
 				gameObject.layer = 8;
 				renderer.material = ok;
 			}
-			if (manager.curMode == LevelManager.GameMode.gameMode && deliveriesManager.status == DeliveriesManager.DeliveriesManagerStatuses.servedNeed)
+			if (manager.curMode == LevelManager.GameMode.def && deliveriesManager.status == DeliveriesManager.DeliveriesManagerStatuses.servedNeed)
 			{
 				gameObject.layer = 0;
 			}
-			else if (manager.curMode == LevelManager.GameMode.gameMode && deliveriesManager.status != DeliveriesManager.DeliveriesManagerStatuses.servedNeed)
+			else if (manager.curMode == LevelManager.GameMode.def && deliveriesManager.status != DeliveriesManager.DeliveriesManagerStatuses.servedNeed)
 			{
 				gameObject.layer = 8;	
 			}

@@ -44,7 +44,7 @@ public class OreChunkIcon : MonoBehaviour
 	
 	void Update ()
 	{
-		if (manager.curMode == LevelManager.GameMode.gameMode)
+		if (manager.curMode == LevelManager.GameMode.def)
 		{
 			gameObject.layer = 0;
 			oreChunkCount = mine.oreChunksStoring;

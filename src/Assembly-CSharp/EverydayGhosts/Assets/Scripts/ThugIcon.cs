@@ -37,7 +37,7 @@ public class ThugIcon : AbstractHouseIcon
 	
 	void Update ()
 	{
-		if (manager.curMode == LevelManager.GameMode.gameMode && highlight.IsSelected == true)
+		if (manager.curMode == LevelManager.GameMode.def && highlight.IsSelected == true)
 		{
 			IconOn();
 		}
@@ -66,7 +66,7 @@ public class ThugIcon : AbstractHouseIcon
 	
 	void OnMouseEnter()
 	{
-		if (manager.curMode == LevelManager.GameMode.gameMode)
+		if (manager.curMode == LevelManager.GameMode.def)
 		{
 			if (infoPanGO == null && infoPanPos != null)
 			{

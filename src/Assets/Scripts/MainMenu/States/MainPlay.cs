@@ -93,7 +93,7 @@ public class MainPlay : IMainMenu
     public override void OnButtonClick(object sender, ButtonBehaviour.eButtonTag tag)
     {
         Debug.Log(sender + "    " + tag);
-        if (tag == ButtonBehaviour.eButtonTag.Play)
+        if (tag == ButtonBehaviour.eButtonTag.MainMenu)
         {
             Debug.Log("Event play");
             base.OnButtonClick(sender, tag);

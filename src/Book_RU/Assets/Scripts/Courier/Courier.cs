@@ -281,7 +281,7 @@ public class Courier : MonoBehaviour
     private void Update()
     {
         distOfTouch = manager.distOfTouch;
-        if (manager.curMode == LevelManager.GameMode.Play)
+        if (manager.curMode == LevelManager.GameMode.def)
         {
             if (isPaused)
             {

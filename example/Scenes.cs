@@ -1,0 +1,359 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+// The scenes of the game, in LevelManager's scene order: each builder makes the objects a scene file would hold,
+// with the game's components and the values a scene sets. The fixed camera looks down: screen x from world x, y from z.
+public static class Scenes
+{
+	const string Texts = "dialogStructure.xml";
+	static readonly List<GameObject> roots = new List<GameObject>();
+
+	public static void RegisterAll()
+	{
+		EngineHost.RegisterScene("logosScene", BuildLogos);
+		EngineHost.RegisterScene("introVideoScene", BuildIntroVideo);
+		EngineHost.RegisterScene("selectingUser_zeroLevel", BuildMainMenu);
+		EngineHost.RegisterScene("Map", BuildMap);
+		for (int n = 1; n <= 55; n++)
+		{
+			int level = n;
+			EngineHost.RegisterScene("Level_" + n, () => LevelScene.Build(level));
+		}
+		EngineHost.RegisterScene("endingVideoScene", BuildEndingVideo);
+		EngineHost.RegisterScene("TrophyRoom", BuildTrophyRoom);
+		EngineHost.RegisterScene("TitlesScene", BuildTitles);
+	}
+
+	public static void BuildLogos()
+	{
+		Video("logos");
+		Activate();
+	}
+
+	public static void BuildIntroVideo()
+	{
+		Video("intro");
+		Activate();
+	}
+
+	public static void BuildEndingVideo()
+	{
+		Video("ending");
+		Activate();
+	}
+
+	public static void BuildMainMenu()
+	{
+		GameObject root = Make("MainMenu", null, 0, 0, 1, 1);
+		root.AddComponent<MeshRenderer>();
+		MainMenu mainMenu = root.AddComponent<MainMenu>();
+		mainMenu.menuAudioClip = new AudioClip();
+		mainMenu.filename = Texts;
+		mainMenu.PopupWindowStyle = Style(24);
+		mainMenu.textStyle = Style(30);
+		mainMenu.textStyleSmall = Style(20);
+		mainMenu.buttonStyle = Style(20);
+		mainMenu.popupTex = new Texture2D(400, 250, TextureFormat.DXT1, false);
+
+		GameObject play = Button("ButtonPlay", root, -9, 5, ButtonBehaviour.eButtonTag.MainMenu);
+		GameObject settings = Button("ButtonSettings", root, -9, 3, ButtonBehaviour.eButtonTag.MainMenu);
+		Button("ButtonAchievements", root, -9, 1, ButtonBehaviour.eButtonTag.MainMenu);
+		GameObject authors = Button("Autors", root, -9, -1, ButtonBehaviour.eButtonTag.MainMenu);
+		GameObject leave = Button("ButtonLeaveGame", root, -9, -3, ButtonBehaviour.eButtonTag.MainMenu);
+		GameObject nameplate = Button("TextAreaHolder_Name", root, -9, 8, ButtonBehaviour.eButtonTag.MainMenu);
+
+		GameObject popupPlane = Make("PopupPlane", root, 0, 0, 26, 20, 8);
+		popupPlane.AddComponent<MeshRenderer>();
+		GameObject settingsPlane = Make("SettingsPlane", root, 4, 0, 16, 18, 8);
+		settingsPlane.AddComponent<MeshRenderer>();
+
+		GameObject empty = Page("EmptyGround", root, 0);
+		MainLeave mainLeave = empty.AddComponent<MainLeave>();
+		mainLeave.buttonObserver = new GameObject[] { leave };
+		mainLeave.popupTextOffset = new Vector2(0, 30);
+		mainLeave.okButtonOffset = new Vector2(-120, 40);
+		mainLeave.cancelButtonOffset = new Vector2(20, 40);
+
+		// the player page: the list of profiles, its buttons and the page for a new name
+		GameObject playPage = Page("PlayGround", root, 8);
+		GameObject newPage = Page("PlayNewGround", root, 8);
+		List<GameObject> playButtons = new List<GameObject> { play,
+			Button("ButtonNew", playPage, 9.5f, 5.5f, ButtonBehaviour.eButtonTag.PlayMenu),
+			Button("ButtonRename", playPage, 9.5f, 3.5f, ButtonBehaviour.eButtonTag.PlayMenu),
+			Button("ButtonDelete", playPage, 9.5f, 1.5f, ButtonBehaviour.eButtonTag.PlayMenu),
+			Button("ButtonOk", playPage, 1, -4.5f, ButtonBehaviour.eButtonTag.PlayMenu),
+			Button("ButtonCancel", playPage, 7, -4.5f, ButtonBehaviour.eButtonTag.PlayMenu),
+			Button("ButtonNewOk", newPage, 9.5f, -6.2f, ButtonBehaviour.eButtonTag.PlayMenu),
+			Button("ButtonNewCancel", newPage, 9.5f, -8, ButtonBehaviour.eButtonTag.PlayMenu),
+			nameplate };
+		GUIText[] lines = new GUIText[7];
+		for (int i = 0; i < lines.Length; i++)
+		{
+			GameObject line = Button("TextLine" + i, playPage, 2, 6.5f - 1.3f * i, ButtonBehaviour.eButtonTag.PlayMenu);
+			line.transform.localScale = new Vector3(6, 0.1f, 1);
+			line.GetComponent<ButtonBehaviour>().smallButton = true;
+			line.collider.enabled = false;
+			GameObject text = Make("Text", line, 2, 6.5f - 1.3f * i, 1, 1);
+			text.transform.localScale = new Vector3(1, 1, 1);
+			text.AddComponent<MeshRenderer>();
+			lines[i] = text.AddComponent<GUIText>();
+			playButtons.Add(line);
+		}
+		GameObject listSlider = Make("SliderPlayers", playPage, 5.6f, 6.5f, 0.4f, 0.4f);
+		listSlider.AddComponent<MeshRenderer>();
+		listSlider.AddComponent<SphereCollider>();
+		SliderBehaviour listSliderBehaviour = listSlider.AddComponent<SliderBehaviour>();
+		listSliderBehaviour.SliderCorners = new Rect(-5.6f, 0, 0, 8);
+		GameObject nameField = Make("TextAreaHolder", newPage, 2, -7, 7, 1.2f);
+		nameField.AddComponent<MeshRenderer>();
+
+		MainPlay mainPlay = playPage.AddComponent<MainPlay>();
+		mainPlay.buttonObserver = playButtons.ToArray();
+		mainPlay.MenuNewPlayerPage = newPage;
+		mainPlay.TextAreaHolder = nameField;
+		mainPlay.SliderObject = listSlider;
+		mainPlay.GuiTextList = lines;
+		mainPlay.popupPlane = popupPlane;
+		mainPlay.textWidth = 300;
+		mainPlay.textHeight = 40;
+		mainPlay.localPaddingHor = -0.15f;
+		mainPlay.localPaddingVert = -0.47f;
+		mainPlay.okButtonOffset = 150;
+		mainPlay.yesButtonOffset = 40;
+		mainPlay.noButtonOffset = 260;
+		mainPlay.buttonVerticalOffset = -90;
+		mainPlay.delPlayerLabelPaddingLeftRight = 0.1f;
+		mainPlay.delPlayerLabelPaddingTop = 0.2f;
+		mainPlay.delPlayerLabelHeight = 0.4f;
+		mainPlay.selectedPlayerInListColor = new Color(0.2f, 0.33f, 0.15f, 1);
+		mainPlay.TextFieldStyle = Style(24);
+		mainPlay.TextLabelStyle = Style(20);
+		mainPlay.TextLabelStyleSelected = Style(20);
+
+		// the settings page: two volume sliders, two check boxes with their marks, OK and Cancel
+		GameObject settingsPage = Page("SettingsGround", root, 8);
+		GameObject fullscreen = Button("CheckBoxFullscreen", settingsPage, 3, 0, ButtonBehaviour.eButtonTag.SettingsMenu);
+		GameObject cursor = Button("CheckBoxCursor", settingsPage, 3, -2, ButtonBehaviour.eButtonTag.SettingsMenu);
+		GameObject fullscreenMark = Make("FullscreenCheck", fullscreen, 6.2f, 0, 0.6f, 0.6f);
+		fullscreenMark.transform.localScale = new Vector3(0.12f, 1, 0.5f);
+		fullscreenMark.AddComponent<MeshRenderer>();
+		GameObject cursorMark = Make("CursorCheck", cursor, 6.2f, -2, 0.6f, 0.6f);
+		cursorMark.transform.localScale = new Vector3(0.12f, 1, 0.5f);
+		cursorMark.AddComponent<MeshRenderer>();
+		MainSettings mainSettings = settingsPage.AddComponent<MainSettings>();
+		mainSettings.sliderObjects = new GameObject[] { VolumeSlider("SliderSound", settingsPage, 4), VolumeSlider("SliderMusic", settingsPage, 2) };
+		mainSettings.checkBoxes = new GameObject[] { fullscreenMark, cursorMark };
+		mainSettings.buttonObserver = new GameObject[] { settings, fullscreen, cursor,
+			Button("ButtonSettingsOk", settingsPage, 1, -6, ButtonBehaviour.eButtonTag.SettingsMenu),
+			Button("ButtonSettingsCancel", settingsPage, 7, -6, ButtonBehaviour.eButtonTag.SettingsMenu) };
+		mainSettings.plane = settingsPlane;
+		mainSettings.textWidth = 300;
+		mainSettings.textHeight = 80;
+		mainSettings.localPaddingHor = -0.15f;
+		mainSettings.localPaddingVert = -0.47f;
+
+		GameObject materialsPage = Page("MaterialsGround", root, 8);
+		materialsPage.AddComponent<MainMaterials>().buttonObserver = new GameObject[] { authors };
+		Activate();
+	}
+
+	public static void BuildMap()
+	{
+		GameObject camera = CameraObjects();
+		camera.AddComponent<Dialog>();
+		MakeInterface();
+		Button("MainMenu", null, -10.5f, -8.5f, ButtonBehaviour.eButtonTag.MainMenu);
+		Make("emitter", null, 0, 0, 1, 1).AddComponent<ParticleSystem>();
+
+		Material scale = new Material(), alpha = new Material(), appear = new Material();
+		List<GameObject> levels = new List<GameObject>();
+		for (int n = 1; n <= 55; n++)
+		{
+			int row = (n - 1) / 11, column = row % 2 == 0 ? (n - 1) % 11 : 10 - (n - 1) % 11;
+			float x = -11 + 2.2f * column, z = 7.5f - 3.3f * row;
+			GameObject level = Make(n.ToString(), null, x, z, 1, 1);
+			level.AddComponent<SphereCollider>();
+			MapMission mission = level.AddComponent<MapMission>();
+			mission.line = Part("line", level, x - 1.1f, z, 1.2f, 0.1f);
+			mission.point = Part("point", level, x, z, 0.3f, 0.3f);
+			mission.marker = Part("marker", level, x, z + 0.6f, 0.5f, 0.5f);
+			MapHighlight highlight = level.AddComponent<MapHighlight>();
+			highlight.highlightSprite = Part("highlight", level, x, z, 1.4f, 1.4f);
+			highlight.matScale = scale;
+			highlight.matAlpha = alpha;
+			highlight.matAppear = appear;
+			levels.Add(level);
+		}
+		// made after its levels, so that each level has started when the controller sets its status
+		GameObject controllerObject = Make("missionController", null, 0, 0, 1, 1);
+		foreach (GameObject level in levels)
+		{
+			level.transform.parent = controllerObject.transform;
+			roots.Remove(level);
+			level.active = true;
+		}
+		MissionController controller = controllerObject.AddComponent<MissionController>();
+		controller.fileWithLevelDescriptions = Texts;
+		controller.menuAudioClip = new AudioClip();
+		controller.textureBox = new Texture2D(210, 260, TextureFormat.DXT1, false);
+		controller.textureButton = new Texture2D(150, 50, TextureFormat.DXT1, false);
+		controller.styleText = Style(16);
+		controller.styleText.wordWrap = true;
+		controller.styleButton = Style(20);
+		controller.stylePlayButton = Style(20);
+		controller.boxSize = new Vector2(210, 260);
+		controller.missionCurrentMat = new Material();
+		controller.missionGoldMat = new Material();
+		controller.missionSilverMat = new Material();
+		controller.missionBronzeMat = new Material();
+		controller.highlightAlternateMat = new Material();
+		Activate();
+	}
+
+	public static void BuildTrophyRoom()
+	{
+		CameraObjects();
+		MakeInterface();
+		GameObject root = Make("TrophyRoom", null, 0, 0, 1, 1);
+		for (int id = 0; id < 20; id++)
+		{
+			Part(id.ToString(), root, -8 + 4 * (id % 5), 6 - 4 * (id / 5), 2, 2).AddComponent<SphereCollider>();
+		}
+		Button("MainMenu", root, 0, -8.5f, ButtonBehaviour.eButtonTag.MainMenu);
+		root.AddComponent<TrophysController>();
+		Activate();
+	}
+
+	public static void BuildTitles()
+	{
+		Titles titles = Make("Titles", null, 0, 0, 1, 1).AddComponent<Titles>();
+		titles.menuAudioClip = new AudioClip();
+		titles.fileName = Texts;
+		titles.titlesSpeed = 0.1f;
+		titles.titlesHeightAbsolute = 1200;
+		titles.titlesWidthRelative = 0.6f;
+		titles.titlesLeftRelative = 0.2f;
+		titles.style = Style(24);
+		titles.style.alignment = TextAnchor.UpperCenter;
+		titles.black = new Texture2D(1, 1, TextureFormat.DXT1, false);
+		titles.label = new Texture2D(1024, 768, TextureFormat.DXT1, false);
+		Activate();
+	}
+
+	static void Video(string id)
+	{
+		Videoplayer player = Make("Videoplayer", null, 0, 0, 1, 1).AddComponent<Videoplayer>();
+		player.fileName = Texts;
+		player.videosceneID = id;
+		player.scenes = new List<MovieTexture>();
+		player.audio = new List<AudioClip>();
+		player.subsTimings = new List<Vector2> { new Vector2(0, 3), new Vector2(3, 6), new Vector2(6, 9) };
+		player.labelLeft = 0.1f;
+		player.labelTop = 0.8f;
+		player.labelWidth = 0.8f;
+		player.labelHeight = 0.1f;
+		player.textStyle = Style(24);
+	}
+
+	// "camera" (the map's Dialog sits on it) and "camer-pos-system", where the HUD is put, at the fixed camera's place
+	static GameObject CameraObjects()
+	{
+		GameObject holder = Make("camer-pos-system", null, 0, 0, 1, 1);
+		GameObject camera = Make("camera", holder, 0, 0, 1, 1);
+		holder.transform.position = camera.transform.position = Camera.main.transform.position;
+		camera.transform.rotation = Camera.main.transform.rotation;
+		return camera;
+	}
+
+	// the HUD's Interface outside a level: its menu is the "to the main menu?" popup
+	static Interface MakeInterface()
+	{
+		Interface inter = Make("Interface", null, 0, 0, 1, 1).AddComponent<Interface>();
+		inter.InGameMenuVars = new Interface.InGameMenu();
+		inter.InGameMenuVars.PopupTextire = new Texture2D(300, 200, TextureFormat.DXT1, false);
+		inter.InGameMenuVars.labelsStyle = Style(22);
+		inter.InGameMenuVars.ButtonTextStyle = Style(20);
+		inter.InGameMenuVars.ButtonVars = new Interface.InGameMenu.Button();
+		inter.InGameMenuVars.SettingsVars = new Interface.InGameMenu.Settings();
+		inter.InGameMenuVars.PopupVars = new Interface.InGameMenu.Popup();
+		inter.InGameMenuVars.settingsLabelsOffsets = new Vector2[0];
+		inter.InGameMenuVars.settingsLabelsID = new string[0];
+		return inter;
+	}
+
+	static GameObject Page(string name, GameObject root, int layer)
+	{
+		GameObject page = Make(name, root, 4, 0, 1, 1, layer);
+		page.AddComponent<MeshRenderer>();
+		return page;
+	}
+
+	static GameObject Button(string name, GameObject parent, float x, float z, ButtonBehaviour.eButtonTag tag)
+	{
+		GameObject button = Make(name, parent, x, z, 5, 1.2f);
+		button.AddComponent<MeshRenderer>();
+		button.AddComponent<SphereCollider>();
+		button.AddComponent<ButtonBehaviour>().ButtonTag = tag;
+		return button;
+	}
+
+	static GameObject VolumeSlider(string name, GameObject page, float z)
+	{
+		// the knob moves along x from 10 (silent) to 5 (full): SliderBehaviour puts it at -SliderCorners.x - width * percentage
+		GameObject slider = Make(name, page, 10, z, 0.5f, 0.5f);
+		slider.AddComponent<MeshRenderer>();
+		slider.AddComponent<SphereCollider>();
+		SliderBehaviour behaviour = slider.AddComponent<SliderBehaviour>();
+		behaviour.HorizontalSlider = true;
+		behaviour.SliderCorners = new Rect(-10, 0, 5, 0);
+		Make(name + "Min", page, 10, z, 0.2f, 0.2f);
+		Make(name + "Max", page, 5, z, 0.2f, 0.2f);
+		return slider;
+	}
+
+	static GameObject Part(string name, GameObject parent, float x, float z, float width, float depth)
+	{
+		GameObject part = Make(name, parent, x, z, width, depth);
+		part.AddComponent<MeshRenderer>();
+		return part;
+	}
+
+	static GUIStyle Style(int fontSize)
+	{
+		GUIStyle style = new GUIStyle();
+		style.fontSize = fontSize;
+		style.alignment = TextAnchor.MiddleCenter;
+		return style;
+	}
+
+	// Roots are kept inactive while the builder sets the fields, so that Awake sees them, as in a loaded scene.
+	// The layer is set before any renderer is added (a renderer's layer change is a visibility message).
+	static GameObject Make(string name, GameObject parent, float x, float z, float width, float depth, int layer = -1)
+	{
+		GameObject go = new GameObject();
+		go.name = name;
+		if (parent == null)
+		{
+			go.active = false;
+			roots.Add(go);
+		}
+		else
+		{
+			go.transform.parent = parent.transform;
+		}
+		go.layer = layer >= 0 ? layer : parent != null ? parent.layer : 0;
+		go.transform.position = new Vector3(x, 0, z);
+		go.transform.localScale = new Vector3(width, 0.1f, depth);
+		return go;
+	}
+
+	static void Activate()
+	{
+		foreach (GameObject root in roots)
+		{
+			if (root)
+				root.active = true;
+		}
+		roots.Clear();
+	}
+}
