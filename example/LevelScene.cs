@@ -101,9 +101,18 @@ public static class LevelScene
 			house.powerPlants.Add(powerPlant);
 			house.powerPlants.Add(waterPowerPlant);
 		}
-		mines.Add(MakeMine("mine1", road["m8"], 300, -80));
-		mines.Add(MakeMine("mine2", road["n8"], 300, 220));
-		mines.Add(MakeMine("mine3", road["n1"], -400, 380));
+		mines.Add(MakeMine<Mine>("mine1", road["m8"], 300, -80));
+		mines.Add(MakeMine<Mine>("mine2", road["n8"], 300, 220));
+		mines.Add(MakeMine<Mine>("mine3", road["n1"], -400, 380));
+		if (Lands[level - 1] == "Sea")
+		{
+			// the wreck on the shore: whole from the start, mined until its ore runs out
+			BrokenShip ship = MakeMine<BrokenShip>("ship", road["n10"], 500, 380);
+			ship.isBuild = true;
+			ship.totalOre = 100;
+			ship.spriteObj = ship.mss.spriteObj;
+			ship.materials = ship.mss.materials;
+		}
 		MakeWatermill(road["n4"], -100, 220);
 		universities.Add(MakeUniversity<University>("university", road["n1"], -400, 220));
 		universities.Add(MakeUniversity<BuildSiteOf3dObject>("buildSite", road["n2"], -300, 380));
@@ -113,7 +122,7 @@ public static class LevelScene
 		MakeDirt(road["m3"], road["n3"], -200, 150);
 		MakeBridge(road["n5"]);
 		MakeThug(road["m9"], 400, -70);
-		MakeBonusBox(road["m4"], -100, 80);
+		MakeBonusBox(road["m0"], -500, 80);
 		MakeMovers();
 		MakeDestroyButton(road["n8"], 300, 380);
 		MakeHud(root);
@@ -398,12 +407,12 @@ public static class LevelScene
 
 	// a broken mine: its state switcher (a waypoint that links itself to the mine's street) with the workers' places,
 	// the repair icon, the ore bag icon, the chunk icon, the miner icons (drawn by the mine) and its progress bar
-	static Mine MakeMine(string name, Waypoint2 street, float x, float z)
+	static T MakeMine<T>(string name, Waypoint2 street, float x, float z) where T : Mine
 	{
 		float side = z < street.transform.position.z ? -1 : 1;
 		GameObject go = Building(name, street, x, z);
 		go.GetComponent<Waypoint2>().isMine = true;
-		Mine mine = go.AddComponent<Mine>();
+		T mine = go.AddComponent<T>();
 		mine.maxWorkers = 3;
 		mine.baseWorkingTime = 15;
 		mine.useWorkerTime = true;
@@ -768,10 +777,10 @@ public static class LevelScene
 		{
 			Part(coin, hud, 0, 0, 0);
 		}
-		manager.goldValueTextMesh = Counter("goldValue", hud, -450);
-		manager.oreValueTextMesh = Counter("oreValue", hud, -350);
-		manager.workersAvailableTextMesh = Counter("workersValue", hud, -250);
-		manager.couriersAvailableTextMesh = Counter("couriersValue", hud, -150);
+		manager.goldValueTextMesh = Counter("goldCounter", hud, -450);
+		manager.oreValueTextMesh = Counter("oreCounter", hud, -350);
+		manager.workersAvailableTextMesh = Counter("workersCounter", hud, -250);
+		manager.couriersAvailableTextMesh = Counter("couriersCounter", hud, -150);
 		TimeBar timeBar = Part("timeBar", hud, 450, 350, 0).AddComponent<TimeBar>();
 		timeBar.RedBar = Tex(64, 16);
 		timeBar.dialog = dialog;

@@ -119,6 +119,9 @@ public static class Program
 		{
 			Console.WriteLine("gold " + baza.goldValue + ", ore " + baza.oreValue + ", workers " + baza.workersAvailable +
 				", couriers " + baza.couriersAvailable);
+			Console.WriteLine("houses: " + string.Join(", ", ((House[])UnityEngine.Object.FindObjectsOfType(typeof(House))).Select(h =>
+				h.name + " " + h.status + " " + h.GetComponent<DeliveriesManager>().status + (h.utilityChargeReady ? " chargeReady" : ""))));
+			Console.WriteLine("boxes: " + string.Join(", ", ((BonusBox[])UnityEngine.Object.FindObjectsOfType(typeof(BonusBox))).Select(b => b.name)));
 		}
 		Dialog dialog = UnityEngine.Object.FindObjectOfType(typeof(Dialog)) as Dialog;
 		if (dialog != null && dialog.missions != null)

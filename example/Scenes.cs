@@ -2,26 +2,41 @@ using System.Collections.Generic;
 using UnityEngine;
 
 // The scenes of the game, in LevelManager's scene order: each builder makes the objects a scene file would hold,
-// with the game's components and the values a scene sets. The fixed camera looks down: screen x from world x, y from z.
+// with the game's components and the values a scene sets. The fixed camera looks down: screen x from world x, y from z
+// (in the main menu it faces the upright buttons: y from y).
 public static class Scenes
 {
 	const string Texts = "dialogStructure.xml";
 	static readonly List<GameObject> roots = new List<GameObject>();
+	static bool upright;
 
 	public static void RegisterAll()
 	{
-		EngineHost.RegisterScene("logosScene", BuildLogos);
-		EngineHost.RegisterScene("introVideoScene", BuildIntroVideo);
-		EngineHost.RegisterScene("selectingUser_zeroLevel", BuildMainMenu);
-		EngineHost.RegisterScene("Map", BuildMap);
+		Register("logosScene", BuildLogos);
+		Register("introVideoScene", BuildIntroVideo);
+		Register("selectingUser_zeroLevel", BuildMainMenu);
+		Register("Map", BuildMap);
 		for (int n = 1; n <= 55; n++)
 		{
 			int level = n;
-			EngineHost.RegisterScene("Level_" + n, () => LevelScene.Build(level));
+			Register("Level_" + n, () => LevelScene.Build(level));
 		}
-		EngineHost.RegisterScene("endingVideoScene", BuildEndingVideo);
-		EngineHost.RegisterScene("TrophyRoom", BuildTrophyRoom);
-		EngineHost.RegisterScene("TitlesScene", BuildTitles);
+		Register("endingVideoScene", BuildEndingVideo);
+		Register("TrophyRoom", BuildTrophyRoom);
+		Register("TitlesScene", BuildTitles);
+	}
+
+	// The main menu's camera faces its upright buttons (its list slider moves in world y); the other scenes are seen from above.
+	static void Register(string name, System.Action build)
+	{
+		EngineHost.RegisterScene(name, () =>
+		{
+			upright = name == "selectingUser_zeroLevel";
+			Camera.main.transform.position = upright ? new Vector3(0, 0, -10) : new Vector3(0, 100, 0);
+			Camera.main.transform.rotation = upright ? Quaternion.identity : Quaternion.Euler(90, 0, 0);
+			build();
+			upright = false;
+		});
 	}
 
 	public static void BuildLogos()
@@ -90,11 +105,11 @@ public static class Scenes
 		for (int i = 0; i < lines.Length; i++)
 		{
 			GameObject line = Button("TextLine" + i, playPage, 2, 6.5f - 1.3f * i, ButtonBehaviour.eButtonTag.PlayMenu);
-			line.transform.localScale = new Vector3(6, 0.1f, 1);
+			Scale(line, 6, 0.1f, 1);
 			line.GetComponent<ButtonBehaviour>().smallButton = true;
 			line.collider.enabled = false;
 			GameObject text = Make("Text", line, 2, 6.5f - 1.3f * i, 1, 1);
-			text.transform.localScale = new Vector3(1, 1, 1);
+			Scale(text, 1, 1, 1);
 			text.AddComponent<MeshRenderer>();
 			lines[i] = text.AddComponent<GUIText>();
 			playButtons.Add(line);
@@ -103,7 +118,8 @@ public static class Scenes
 		listSlider.AddComponent<MeshRenderer>();
 		listSlider.AddComponent<SphereCollider>();
 		SliderBehaviour listSliderBehaviour = listSlider.AddComponent<SliderBehaviour>();
-		listSliderBehaviour.SliderCorners = new Rect(-5.6f, 0, 0, 8);
+		// the knob moves down from the first line (the list from its top) to the last (scrolled to its end)
+		listSliderBehaviour.SliderCorners = new Rect(-5.6f, 6.5f, 0, 7.8f);
 		GameObject nameField = Make("TextAreaHolder", newPage, 2, -7, 7, 1.2f);
 		nameField.AddComponent<MeshRenderer>();
 
@@ -135,10 +151,10 @@ public static class Scenes
 		GameObject fullscreen = Button("CheckBoxFullscreen", settingsPage, 3, 0, ButtonBehaviour.eButtonTag.SettingsMenu);
 		GameObject cursor = Button("CheckBoxCursor", settingsPage, 3, -2, ButtonBehaviour.eButtonTag.SettingsMenu);
 		GameObject fullscreenMark = Make("FullscreenCheck", fullscreen, 6.2f, 0, 0.6f, 0.6f);
-		fullscreenMark.transform.localScale = new Vector3(0.12f, 1, 0.5f);
+		Scale(fullscreenMark, 0.12f, 1, 0.5f);
 		fullscreenMark.AddComponent<MeshRenderer>();
 		GameObject cursorMark = Make("CursorCheck", cursor, 6.2f, -2, 0.6f, 0.6f);
-		cursorMark.transform.localScale = new Vector3(0.12f, 1, 0.5f);
+		Scale(cursorMark, 0.12f, 1, 0.5f);
 		cursorMark.AddComponent<MeshRenderer>();
 		MainSettings mainSettings = settingsPage.AddComponent<MainSettings>();
 		mainSettings.sliderObjects = new GameObject[] { VolumeSlider("SliderSound", settingsPage, 4), VolumeSlider("SliderMusic", settingsPage, 2) };
@@ -202,11 +218,11 @@ public static class Scenes
 		controller.styleButton = Style(20);
 		controller.stylePlayButton = Style(20);
 		controller.boxSize = new Vector2(210, 260);
-		controller.missionCurrentMat = new Material();
-		controller.missionGoldMat = new Material();
-		controller.missionSilverMat = new Material();
-		controller.missionBronzeMat = new Material();
-		controller.highlightAlternateMat = new Material();
+		controller.missionCurrentMat = new Material { name = "missionCurrent" };
+		controller.missionGoldMat = new Material { name = "missionGold" };
+		controller.missionSilverMat = new Material { name = "missionSilver" };
+		controller.missionBronzeMat = new Material { name = "missionBronze" };
+		controller.highlightAlternateMat = new Material { name = "highlightAlternate" };
 		Activate();
 	}
 
@@ -305,7 +321,7 @@ public static class Scenes
 		slider.AddComponent<SphereCollider>();
 		SliderBehaviour behaviour = slider.AddComponent<SliderBehaviour>();
 		behaviour.HorizontalSlider = true;
-		behaviour.SliderCorners = new Rect(-10, 0, 5, 0);
+		behaviour.SliderCorners = new Rect(-10, z, 5, 0);
 		Make(name + "Min", page, 10, z, 0.2f, 0.2f);
 		Make(name + "Max", page, 5, z, 0.2f, 0.2f);
 		return slider;
@@ -342,9 +358,15 @@ public static class Scenes
 			go.transform.parent = parent.transform;
 		}
 		go.layer = layer >= 0 ? layer : parent != null ? parent.layer : 0;
-		go.transform.position = new Vector3(x, 0, z);
-		go.transform.localScale = new Vector3(width, 0.1f, depth);
+		go.transform.position = upright ? new Vector3(x, z, 0) : new Vector3(x, 0, z);
+		Scale(go, width, 0.1f, depth);
 		return go;
+	}
+
+	// width, thickness and depth (on screen: width and height) of a flat object, lying or, in the main menu, upright
+	static void Scale(GameObject go, float width, float thickness, float depth)
+	{
+		go.transform.localScale = upright ? new Vector3(width, depth, thickness) : new Vector3(width, thickness, depth);
 	}
 
 	static void Activate()

@@ -104,6 +104,7 @@ public class BasePlayer
 		{
 			Debug.LogWarning("Saved players can't be read, starting anew.");
 			PlayerDic.Clear();
+			PlayerPrefs.SetString("Players", string.Empty);
 			WasReCreated = true;
 		}
 		string active = PlayerPrefs.GetString("ActivePlayer", string.Empty);

@@ -55,7 +55,7 @@ namespace UnityEngine
                 if (m.Key && m.Key.activeInHierarchy) Messages.Send(m.Key, m.Value, null, false);
             mouseMessages.Clear();
             foreach (var c in Running())
-                if (!c.started) { c.started = true; if (c is MonoBehaviour) Messages.Call(c, "Start", null, false); }
+                if (!c.started && !destroyQueue.Contains(c) && !destroyQueue.Contains(c.go)) { c.started = true; if (c is MonoBehaviour) Messages.Call(c, "Start", null, false); } // Unity starts nothing it is about to destroy
             if (frameCount == 1)
                 foreach (var c in Running()) if (c is MonoBehaviour) Messages.Call(c, "OnApplicationFocus", true, true);
             Each("Update");
@@ -251,13 +251,14 @@ namespace UnityEngine
         {
             var refusal = Refusal(from);
             if (refusal != null) return refusal;
-            bool hover = IsClickable(to);
             Mouse(from, EventType.MouseDown, true, true, from, "OnMouseEnter", from, "OnMouseOver", from, "OnMouseDown");
+            bool hover = IsClickable(to); // as the mouse moves over it, after the press has shown what it shows
             if (hover) Mouse(to, EventType.MouseDrag, true, false, from, "OnMouseExit", from, "OnMouseDrag", to, "OnMouseEnter", to, "OnMouseOver");
             else Mouse(to, EventType.MouseDrag, true, false, from, "OnMouseExit", from, "OnMouseDrag");
             Mouse(to, EventType.MouseDrag, true, false, from, "OnMouseDrag");
-            if (hover) Mouse(to, EventType.MouseUp, false, false, from, "OnMouseUp", to, "OnMouseOver", to, "OnMouseExit");
+            if (hover) Mouse(to, EventType.MouseUp, false, false, from, "OnMouseUp", to, "OnMouseOver");
             else Mouse(to, EventType.MouseUp, false, false, from, "OnMouseUp");
+            if (hover) Mouse(to, EventType.Repaint, false, false, to, "OnMouseExit"); // the mouse leaves it in the next frame
             return null;
         }
 

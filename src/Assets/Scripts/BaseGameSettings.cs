@@ -25,16 +25,30 @@ public class BaseGameSettings
         }
     }
 
-    public float VolumeMusic;
-    public float VolumeSound;
+    private float volumeMusic;
+    private float volumeSound;
+
+    // Set live from the settings sliders: the sounds playing follow at once (in a level LevelManager's frames do too).
+    public float VolumeMusic
+    {
+        get { return volumeMusic; }
+        set { volumeMusic = value; BaseAudioSystem.Instance.Update(); }
+    }
+
+    public float VolumeSound
+    {
+        get { return volumeSound; }
+        set { volumeSound = value; BaseAudioSystem.Instance.Update(); }
+    }
+
     public bool FullScreen;
     public bool InGameCursor;
     public bool resolutionIsCorrect;
 
     private BaseGameSettings()
     {
-        VolumeMusic = GetFloat("VolumeMusic", 1f);
-        VolumeSound = GetFloat("VolumeSound", 1f);
+        volumeMusic = GetFloat("VolumeMusic", 1f);
+        volumeSound = GetFloat("VolumeSound", 1f);
         FullScreen = GetBool("FullScreen", true);
         InGameCursor = GetBool("InGameCursor", true);
         Apply();

@@ -288,6 +288,12 @@ public class University : AbstractWorkerAssignableBuilding
         workersTimers.RemoveAt(0);
         workers.RemoveAt(0);
     }
+    // конец уровня: рабочие уходят сами
+    private void StopProcessImmediately()
+    {
+        workers.Clear();
+        workersTimers.Clear();
+    }
     protected virtual void EndConstruction()
     {
         foreach (Worker w in workers)

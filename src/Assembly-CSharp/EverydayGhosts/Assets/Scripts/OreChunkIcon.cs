@@ -102,12 +102,14 @@ public class OreChunkIcon : MonoBehaviour
 		if (oreChunkCanBeClicked > 0 && valuesInfoPanGO == null && valuesInfoPanTransform != null)
 		{
 			valuesInfoPanGO = Instantiate(manager.infoPanGO, valuesInfoPanTransform.position, valuesInfoPanTransform.rotation) as GameObject;
+			valuesInfoPanGO.transform.parent = transform;
 			InfoPan infoPan = valuesInfoPanGO.GetComponent<InfoPan>();
 			if (infoPan != null)
 			{
 				infoPan.ore = mine.oreAmount;
 				infoPan.orePlus = true;
 				infoPan.couriers = 1;
+				infoPan.Init(System.Convert.ToString(manager.dialog.BuildingNames["Ore_chunk"]), manager.BazaGO.GetComponent<Baza>());
 			}
 			else
 			{

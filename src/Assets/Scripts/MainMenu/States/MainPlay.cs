@@ -272,7 +272,7 @@ public class MainPlay : IMainMenu
 
         ShowNames();
         _showGUI = true;
-        _defaultPlayer = BasePlayer.Instance.ActivePlayer;
+        _setelctedPlayer = _defaultPlayer = BasePlayer.Instance.ActivePlayer;
         if (BasePlayer.Instance.PlayerDic.Count == 0)
         {
             NewPlayer();

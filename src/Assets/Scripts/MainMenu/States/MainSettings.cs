@@ -85,7 +85,7 @@ public class MainSettings : IMainMenu
             {
                 BaseGameSettings.Instance.VolumeSound = _soundBefore;
 				BaseGameSettings.Instance.VolumeMusic = _musicBefore;
-                BaseGameSettings.Instance.InGameCursor = _cursorBefore;
+                BaseGameSettings.Instance.InGameCursor = _cursor = _cursorBefore;
                 mm.ShowEmptyGround();
                 return;
             }

@@ -93,6 +93,7 @@ public class Videoplayer : MonoBehaviour {
 		catch 
 		{
 			Debug.Log("No video files were found.");
+			enabled = false;
 			Application.LoadLevel(Application.loadedLevel + 1);
 		}
 	}
