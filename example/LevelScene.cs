@@ -145,11 +145,17 @@ public static class LevelScene
 	{
 		manager.levelNumber = level;
 		manager.blockCleanCost = 50;
-		manager.distOfTouch = 12;
+		manager.distOfTouch = 20; // the game's own value (Level01, WSS1ClickLevel): a courier on a bicycle covers 20 a frame
 		manager.distToZaval = 40;
 		manager.gameMessageDelay = 3;
 		manager.levelTargetOre = 1000;
 		manager.levelTargetGold = 2000;
+		if (level == 35)
+		{
+			// level 35's targets only price its airport (a workshop), paid from the town's first money
+			manager.levelTargetOre = 200;
+			manager.levelTargetGold = 500;
+		}
 		manager.maxBonusBoxes = 1;
 		manager.timeBetweenBonusHelps = 90;
 		manager.MainMusicAudioClip = new AudioClip();
@@ -617,6 +623,7 @@ public static class LevelScene
 		Link(north, dirt);
 		dirt.isDirt = true;
 		dirt.isBlock = true;
+		dirt.dust = Dust("dirt1/dust", go, x, z);
 		Dirt hole = go.AddComponent<Dirt>();
 		hole.spriteObj = Part("dirt1/sprite", go, x, z, 0);
 		hole.materials = new List<Material>();

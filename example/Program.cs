@@ -122,6 +122,11 @@ public static class Program
 			Console.WriteLine("houses: " + string.Join(", ", ((House[])UnityEngine.Object.FindObjectsOfType(typeof(House))).Select(h =>
 				h.name + " " + h.status + " " + h.GetComponent<DeliveriesManager>().status + (h.utilityChargeReady ? " chargeReady" : ""))));
 			Console.WriteLine("boxes: " + string.Join(", ", ((BonusBox[])UnityEngine.Object.FindObjectsOfType(typeof(BonusBox))).Select(b => b.name)));
+			foreach (InfoPan pan in (InfoPan[])UnityEngine.Object.FindObjectsOfType(typeof(InfoPan)))
+			{
+				if (pan.negative)
+					Console.WriteLine("refused, lacking: gold " + pan.gold + ", ore " + pan.ore + ", workers " + pan.workers + ", couriers " + pan.couriers);
+			}
 		}
 		Dialog dialog = UnityEngine.Object.FindObjectOfType(typeof(Dialog)) as Dialog;
 		if (dialog != null && dialog.missions != null)
