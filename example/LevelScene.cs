@@ -970,7 +970,7 @@ public static class LevelScene
 				if (name.Contains("block")) value = block;
 				else if (name.Contains("dirt")) value = dirt;
 				else if (name.Contains("bridge")) value = bridge;
-				else if (name.Contains("broken")) house = brokenHouses[brokenUsed++];
+				else if (name.Contains("broken") || name == "turtorialhouse") house = brokenHouses[brokenUsed++];
 				else if (name.Contains("unbuilt")) house = unbuiltHouses[unbuiltUsed++];
 				else if (name.Contains("house")) house = plain[plainUsed++ % plain.Count];
 				if (house != null) value = type == typeof(House) ? (object)house : house.GetComponent<Waypoint2>();

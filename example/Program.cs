@@ -94,12 +94,18 @@ public static class Program
 			Console.WriteLine(refusal);
 	}
 
-	// the object the player can point at: a clickable one of that name first
+	// the object the player can point at: a clickable one of that name first; NAME#N is the N-th clickable one
+	// of that name (the market's offer plates share one)
 	static GameObject FindForMouse(string name)
 	{
+		int hash = name.LastIndexOf('#'), nth;
+		if (hash <= 0 || !int.TryParse(name.Substring(hash + 1), out nth))
+			nth = 1;
+		else
+			name = name.Substring(0, hash);
 		foreach (GameObject go in EngineHost.SceneObjects)
 		{
-			if (go && go.name == name && EngineHost.IsClickable(go))
+			if (go && go.name == name && EngineHost.IsClickable(go) && --nth == 0)
 				return go;
 		}
 		return EngineHost.Find(name);
@@ -122,6 +128,12 @@ public static class Program
 			Console.WriteLine("houses: " + string.Join(", ", ((House[])UnityEngine.Object.FindObjectsOfType(typeof(House))).Select(h =>
 				h.name + " " + h.status + " " + h.GetComponent<DeliveriesManager>().status + (h.utilityChargeReady ? " chargeReady" : ""))));
 			Console.WriteLine("boxes: " + string.Join(", ", ((BonusBox[])UnityEngine.Object.FindObjectsOfType(typeof(BonusBox))).Select(b => b.name)));
+			int offer = 0;
+			foreach (GameObject go in EngineHost.SceneObjects.Where(go => go && go.GetComponent<ProposalButton>() && EngineHost.IsClickable(go)))
+			{
+				Market.Proposal deal = go.GetComponent<ProposalButton>().proposal;
+				Console.WriteLine("offer " + go.name + "#" + ++offer + ": " + (deal.userBuys ? deal.ore + " ore for " + deal.gold + " gold" : deal.gold + " gold for " + deal.ore + " ore"));
+			}
 			foreach (InfoPan pan in (InfoPan[])UnityEngine.Object.FindObjectsOfType(typeof(InfoPan)))
 			{
 				if (pan.negative)
