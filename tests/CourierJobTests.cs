@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Game;
 using Need = DeliveriesManager.DeliveriesManagerStatuses;
 
 // The couriers' jobs in a level of the start's town: food, mail, utility charges, market deals, bonus boxes,
@@ -20,30 +21,9 @@ public class CourierJobTests
 		manager = Game.Get<LevelManager>();
 	}
 
-	static void CloseDialogs()
-	{
-		while (EngineHost.PressButton("Next") || EngineHost.PressButton("Close")) { }
-	}
-
-	// runs the game (reading the level's dialogs as they come) until the condition holds
-	static void WaitFor(Func<bool> done, float seconds, string what)
-	{
-		for (int i = 0; i < seconds / EngineHost.FrameStep && !done(); i++)
-		{
-			CloseDialogs();
-			EngineHost.RunFrame();
-		}
-		Assert.True(done(), what);
-	}
-
 	static bool CouriersBack()
 	{
 		return baza.couriersOutside.Count == 0;
-	}
-
-	static T Of<T>(string name) where T : Component
-	{
-		return Game.Find(name).GetComponent<T>();
 	}
 
 	static void Drag(string from, string to)
@@ -223,8 +203,7 @@ public class CourierJobTests
 		WaitFor(() => house.status == Need.haveNeedOnce, 20, "house needs food");
 		Game.Click("market");
 		Drag("market/food", "house3/food");
-		WaitFor(() => thug.IsGeting, 20, "thug robs the courier");
-		Assert.NotEqual(8, manager.dialog.missions[2].gameObject.layer);
+		WaitFor(() => thug.IsGeting && manager.dialog.missions[2].gameObject.layer != 8, 20, "thug robs the courier, his mission shows");
 		WaitFor(CouriersBack, 20, "courier back");
 		Assert.Equal(1000, baza.goldValue);
 
@@ -247,6 +226,7 @@ public class CourierJobTests
 		baza.goldValue = 1000;
 		baza.workersAvailable = 9;
 		WaitFor(() => level.icon.gameObject.active, 1, "dynamite on sale");
+		CloseDialogs();
 		Game.Click("market");
 		Game.Click("dynamite");
 		Assert.Equal(1000 - level.icon.dynamiteGoldPrice, baza.goldValue);
@@ -264,8 +244,7 @@ public class CourierJobTests
 		Assert.True(level.button.gameObject.active);
 		CloseDialogs();
 		Game.Click("destroyButton");
-		WaitFor(() => level.button.Pressed, 30, "rock blown up");
-		Assert.True(manager.dialog.missions[2].IsDone);
+		WaitFor(() => level.button.Pressed && manager.dialog.missions[2].IsDone, 30, "rock blown up");
 		Assert.False(Of<Mine>("mine3").collider.enabled);
 		WaitFor(() => !Of<Mine>("mine1").collider.enabled, 5, "last mine blown up");
 		Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType(typeof(Detonator)));

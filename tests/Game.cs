@@ -53,6 +53,35 @@ public static class Game
 		return (T)UnityEngine.Object.FindObjectOfType(typeof(T));
 	}
 
+	public static T Of<T>(string name) where T : Component
+	{
+		return Find(name).GetComponent<T>();
+	}
+
+	public static bool Shows(string caption)
+	{
+		return EngineHost.GuiCaptions.Contains(caption);
+	}
+
+	// presses the dialog's Next / Close until no dialog shows
+	public static void CloseDialogs()
+	{
+		while (EngineHost.PressButton("Next") || EngineHost.PressButton("Close")) { }
+	}
+
+	// runs the game, reading the level's dialogs as they come, until the condition holds
+	public static void WaitFor(Func<bool> done, float seconds, string what = null)
+	{
+		for (int i = 0; i < seconds / EngineHost.FrameStep && !done(); i++)
+		{
+			Dialog dialog = Get<Dialog>();
+			if (dialog != null && dialog.IsDialogPlaying)
+				CloseDialogs();
+			EngineHost.RunFrame();
+		}
+		Assert.True(done(), what ?? "not reached in " + seconds + " s");
+	}
+
 	public static void NoErrors()
 	{
 		Assert.Equal(new string[0], Log.Where(l => l.StartsWith("Error")));

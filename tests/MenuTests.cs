@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Game;
 
 // The main menu's jobs, played as a player does: profiles, settings, play, trophy room, titles and leave.
 public class MenuTests
@@ -17,11 +18,6 @@ public class MenuTests
 	{
 		Game.Click("TextLine0");
 		Game.Click("ButtonOk");
-	}
-
-	static bool Shows(string caption)
-	{
-		return EngineHost.GuiCaptions.Contains(caption);
 	}
 
 	static string[] Profiles()

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Game;
 
 // The production buildings in a level of the start's town: the mine (repair, miners, ore chunks), the staged
 // buildings and the workshop, each run by clicks as the player does, and the limits they rest on.
@@ -19,13 +20,6 @@ public class ProductionTests
 		Assert.True(EngineHost.PressButton("Close"));
 		baza = Game.Get<Baza>();
 		manager = Game.Get<LevelManager>();
-	}
-
-	static void WaitFor(Func<bool> done, float seconds)
-	{
-		for (float t = 0; t < seconds && !done(); t += 0.5f)
-			EngineHost.Wait(0.5f);
-		Assert.True(done(), "not reached in " + seconds + " s");
 	}
 
 	// the red panel a refused order shows
@@ -278,8 +272,7 @@ public class ProductionTests
 		Assert.Equal(manager.oreStartValue - manager.levelTargetOre, baza.oreValue);
 		Assert.Equal(0, baza.couriersAvailable);
 		Assert.False(EngineHost.IsClickable(Game.Find("workshop/pay")));
-		WaitFor(() => workshop.payed, 20);
-		Assert.True(manager.dialog.missions[2].IsDone);
+		WaitFor(() => workshop.payed && manager.dialog.missions[2].IsDone, 20);
 		WaitFor(() => baza.couriersAvailable == 1, 10);
 		Game.NoErrors();
 	}

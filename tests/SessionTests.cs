@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Game;
 
 // The flow around a level: map, level start, pause menu, level end, ending video and titles, the debug build's keys;
 // and the dialogs, missions and messages the levels show.
@@ -17,11 +18,6 @@ public class SessionTests
 		BasePlayer.Instance.ActivePlayer = player;
 		BasePlayer.Instance.Save();
 		return player;
-	}
-
-	static bool Shows(string text)
-	{
-		return EngineHost.GuiCaptions.Contains(text);
 	}
 
 	static string Marker(string level)

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Game;
 
 // The workers' jobs in a level of the start's town: hire, clear a block and a hole, repair and build houses,
 // upgrades, utilities and the bridge, each ordered by clicks as the player does, and the orders the game refuses.
@@ -27,33 +28,11 @@ public class WorkerJobTests
 		baza = Game.Get<Baza>();
 	}
 
-	static void CloseDialogs()
-	{
-		while (EngineHost.PressButton("Next") || EngineHost.PressButton("Close")) { }
-	}
-
 	// selects the building, then clicks its icon
 	static void Order(string building, string icon)
 	{
 		Game.Click(building);
 		Game.Click(icon);
-	}
-
-	// runs the game (reading the level's dialogs as they come) until the condition holds
-	static void WaitFor(Func<bool> done, float seconds, string what)
-	{
-		for (int i = 0; i < seconds / EngineHost.FrameStep && !done(); i++)
-		{
-			if (manager.dialog.IsDialogPlaying)
-				CloseDialogs();
-			EngineHost.RunFrame();
-		}
-		Assert.True(done(), what);
-	}
-
-	static T Of<T>(string name) where T : Component
-	{
-		return Game.Find(name).GetComponent<T>();
 	}
 
 	static bool AllBack()
