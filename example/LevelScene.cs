@@ -953,7 +953,7 @@ public static class LevelScene
 	}
 
 	// the level script's public fields from the town: each field of a town type gets its own object of that type,
-	// waypoints and houses by what their names say (level 2's houses are the three to build)
+	// waypoints and houses by what their names say (level 2's houses are the three to build, level 8's tutorial house is a broken one)
 	static void SetLevelFields(AbstractLevel script)
 	{
 		script.darkMenuButtonTexture = Tex(128, 64);
