@@ -288,7 +288,7 @@ public class University : AbstractWorkerAssignableBuilding
         workersTimers.RemoveAt(0);
         workers.RemoveAt(0);
     }
-    // конец уровня: рабочие уходят сами
+    // level end: the workers go home by themselves
     private void StopProcessImmediately()
     {
         workers.Clear();
