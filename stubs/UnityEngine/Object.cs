@@ -151,6 +151,7 @@ namespace UnityEngine
             var c = (Component)Activator.CreateInstance(type, true);
             c.go = this;
             comps.Add(c);
+            if (c is Renderer) Frame.layerChanged.Add(this); // its visibility is sent when it is first rendered
             return c;
         }
 

@@ -66,8 +66,8 @@ namespace UnityEngine
             {
                 // as Unity does when it renders: visibility messages for objects moved onto or off the hidden layer
                 bool hidden = g.layerValue == HiddenLayer;
-                if (g.destroyed) layerChanged.Remove(g);
-                if (!g.activeInHierarchy || g.GetComponent(typeof(Renderer)) == null) continue;
+                if (g.destroyed || g.GetComponent(typeof(Renderer)) == null) { layerChanged.Remove(g); continue; }
+                if (!g.activeInHierarchy) continue;
                 layerChanged.Remove(g);
                 if (hidden != g.shownHidden) Messages.Send(g, hidden ? "OnBecameInvisible" : "OnBecameVisible", null, false);
                 g.shownHidden = hidden;
