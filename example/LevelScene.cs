@@ -6,7 +6,8 @@ using UnityEngine;
 // Level_<N>: the one town all levels share, built as a scene file would hold it. Roads are waypoints a hundred
 // units apart (the game's scale: workers run 150 units a second); every building sits on its own waypoint beside a
 // road, with the icons and children its scripts look up. The road block and the hole sit on two cross streets and
-// the thug on a spur, so every building stays reachable; the bridge leads to an island where the wagon waits.
+// the thug (only in levels 7 and 35, the levels that have one) on a spur, so every building stays reachable; the
+// bridge leads to an island where the wagon waits.
 // The base is made first and the level object second, so that Baza, then LevelManager, Statistics and the level's
 // script start before the rest (the order a Unity project gives them); WPContainer.AllWaypoints is filled in as the
 // editor saves it. Prefabs are children of an inactive holder, so that their copies come out active.
@@ -121,7 +122,8 @@ public static class LevelScene
 		MakeBlock(road["m7"], road["n7"], 200, 150);
 		MakeDirt(road["m3"], road["n3"], -200, 150);
 		MakeBridge(road["n5"]);
-		MakeThug(road["m9"], 400, -70);
+		if (level == 7 || level == 35)
+			MakeThug(road["m9"], 400, -70);
 		MakeBonusBox(road["m0"], -500, 80);
 		MakeMovers();
 		MakeDestroyButton(road["n8"], 300, 380);
@@ -1101,17 +1103,6 @@ public static class LevelScene
 		style.alignment = TextAnchor.MiddleCenter;
 		style.wordWrap = true;
 		return style;
-	}
-
-	static GameObject FindIn(GameObject parent, string name)
-	{
-		foreach (Transform child in parent.transform)
-		{
-			if (child.name == name) return child.gameObject;
-			GameObject found = FindIn(child.gameObject, name);
-			if (found != null) return found;
-		}
-		return null;
 	}
 
 	// a waypoint with its sphere (hidden on the road; the buildings' own are seen and clicked)

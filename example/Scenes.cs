@@ -183,10 +183,14 @@ public static class Scenes
 
 		Material scale = new Material(), alpha = new Material(), appear = new Material();
 		List<GameObject> levels = new List<GameObject>();
-		for (int n = 1; n <= 55; n++)
+		// four slanted rows of levels (first level's x, z, last level's x, z, count), one in each corner of the screen: a level's
+		// box (210 x 260 px) opens toward the middle of the screen and its row slants across that way, so that it covers no level
+		float[,] rows = { { -13, 4.9f, -3, 9.7f, 19 }, { 2.5f, 9.7f, 12.8f, 4.9f, 14 }, { 12.8f, -1.9f, 4.9f, -9.8f, 11 }, { -5.5f, -9.8f, -13, -1.9f, 11 } };
+		for (int n = 1, row = 0, i = 0; n <= 55; n++, i++)
 		{
-			int row = (n - 1) / 11, column = row % 2 == 0 ? (n - 1) % 11 : 10 - (n - 1) % 11;
-			float x = -11 + 2.2f * column, z = 7.5f - 3.3f * row;
+			if (i == rows[row, 4]) { row++; i = 0; }
+			float t = i / (rows[row, 4] - 1);
+			float x = rows[row, 0] + (rows[row, 2] - rows[row, 0]) * t, z = rows[row, 1] + (rows[row, 3] - rows[row, 1]) * t;
 			GameObject level = Make(n.ToString(), null, x, z, 1, 1);
 			level.AddComponent<SphereCollider>();
 			MapMission mission = level.AddComponent<MapMission>();

@@ -194,24 +194,41 @@ public class CourierJobTests
 		Game.NoErrors();
 	}
 
+	// level 7's thug, his mission hidden, robs a courier that brings money past him: his mission shows and the level says
+	// so while the game runs on; he is not paid off without his gold; paid off, he goes, the mission is done and told
 	[Fact]
 	public void ThugRobsACourierWithMoneyThenIsPaidOffAndLeaves()
 	{
 		Level(7);
 		Thug thug = Game.Get<Thug>();
 		DeliveriesManager house = Of<DeliveriesManager>("house3");
+		Assert.Equal(8, manager.dialog.missions[2].gameObject.layer);
 		WaitFor(() => house.status == Need.haveNeedOnce, 20, "house needs food");
 		Game.Click("market");
 		Drag("market/food", "house3/food");
-		WaitFor(() => thug.IsGeting && manager.dialog.missions[2].gameObject.layer != 8, 20, "thug robs the courier, his mission shows");
+		WaitFor(() => thug.IsGeting, 20, "thug robs the courier");
+		EngineHost.RunFrames(2);
+		Assert.True(manager.dialog.IsDialogPlaying);
+		Assert.Equal(LevelManager.GameMode.def, manager.curMode);
+		Assert.True(Shows(manager.dialog.dialogs[1].SelectNodes("line")[0].InnerText));
+		Assert.Equal(0, manager.dialog.missions[2].gameObject.layer);
+		Assert.False(manager.dialog.missions[2].IsDone);
 		WaitFor(CouriersBack, 20, "courier back");
 		Assert.Equal(1000, baza.goldValue);
 
+		baza.goldValue = manager.banditPenaltySize - 1;
+		Game.Click("thug");
+		Game.Click("thug/pay");
+		Assert.Equal(manager.banditPenaltySize - 1, baza.goldValue);
+		Assert.True(thug.GetComponent<Waypoint2>().isBlock);
+		baza.goldValue = 1000;
 		Game.Click("thug");
 		Game.Click("thug/pay");
 		Assert.Equal(1000 - manager.banditPenaltySize, baza.goldValue);
 		Assert.False(thug.GetComponent<Waypoint2>().isBlock);
 		WaitFor(() => thug.GoingAway && manager.dialog.missions[2].IsDone, 20, "thug paid off");
+		EngineHost.RunFrame();
+		Assert.True(Shows(manager.dialog.dialogs[2].SelectNodes("line")[0].InnerText));
 		WaitFor(() => thug == null && CouriersBack(), 30, "thug gone, courier back");
 		Assert.Equal(1000 - manager.banditPenaltySize, baza.goldValue);
 		Game.NoErrors();
@@ -227,20 +244,24 @@ public class CourierJobTests
 		baza.workersAvailable = 9;
 		WaitFor(() => level.icon.gameObject.active, 1, "dynamite on sale");
 		CloseDialogs();
+		// mine1 built before the dynamite: the courier makes it a ruin again, and its builders are not kept for the rebuild
+		Game.Click("mine1");
+		Game.Click("mine1/repair");
+		WaitFor(() => Of<Mine>("mine1").isBuild && baza.workersAvailable == 9, manager.mineRepairingTime + 20, "mine1 built");
 		Game.Click("market");
 		Game.Click("dynamite");
-		Assert.Equal(1000 - level.icon.dynamiteGoldPrice, baza.goldValue);
+		Assert.Equal(1000 - manager.mineRepairingGold - level.icon.dynamiteGoldPrice, baza.goldValue);
 		Assert.True(level.dynamiteBuyed);
 		DynamiteCourier courier = Game.Get<DynamiteCourier>();
 		Assert.NotNull(courier);
-		CloseDialogs();
+		WaitFor(() => courier == null, 40, "dynamite courier back");
+		Assert.False(Of<Mine>("mine1").isBuild);
 		foreach (string mine in new[] { "mine1", "mine2", "mine3" })
 		{
 			Game.Click(mine);
 			Game.Click(mine + "/repair");
 		}
-		WaitFor(() => courier == null, 40, "dynamite courier back");
-		WaitFor(() => manager.dialog.missions[1].IsDone, 40, "mines built with the dynamite in them");
+		WaitFor(() => manager.dialog.missions[1].IsDone && baza.workersAvailable == 9, 60, "mines rebuilt with the dynamite in them");
 		Assert.True(level.button.gameObject.active);
 		CloseDialogs();
 		Game.Click("destroyButton");
@@ -259,10 +280,6 @@ public class CourierJobTests
 		ChooseOffer("goldToOreSPIcon", 100, 50);
 		Assert.Equal(100, Refusal().gold);
 		Assert.Equal(0, Refusal().couriers);
-		baza.goldValue = manager.banditPenaltySize - 1;
-		Game.Click("thug");
-		Game.Click("thug/pay");
-		Assert.Equal(manager.banditPenaltySize - 1, baza.goldValue);
 		Assert.Equal(500, baza.oreValue);
 		Assert.Empty(baza.couriersOutside);
 		Assert.True(Shows("Make deals at the market: 0 of 3"));
@@ -274,8 +291,6 @@ public class CourierJobTests
 		Assert.Equal(400, baza.oreValue);
 		EngineHost.RunFrame();
 		Assert.True(Shows("Make deals at the market: 1 of 3"));
-		Game.Click("thug");
-		Game.Click("thug/pay");
 		Game.Click("box1/gift");
 		Assert.True(EngineHost.IsClickable(Game.Find("box1/gift")));
 		Assert.Equal(1000, baza.goldValue);

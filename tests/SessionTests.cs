@@ -344,6 +344,18 @@ public class SessionTests
 		Game.NoErrors();
 	}
 
+	// Ctrl+W while the level's dialog pauses it: closing the dialog gives the time back, and the statistics count up
+	[Fact]
+	public void ALevelEndedDuringItsPausedDialogGetsItsTimeBackWhenTheDialogCloses()
+	{
+		Game.Start("Level_1", true);
+		EngineHost.PressKey(KeyCode.LeftControl, KeyCode.W);
+		CloseDialog();
+		Assert.Equal(1, Time.timeScale);
+		WaitFor(() => Game.Get<Statistics>().AllStatsShown, Game.Get<AbstractLevel>().levelEndDelayTime + 10, "the score counted up");
+		Game.NoErrors();
+	}
+
 	[Fact]
 	public void ALevelStartsInItsDialogPausedAndClicksStepThroughIt()
 	{

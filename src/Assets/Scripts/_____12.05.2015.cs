@@ -857,7 +857,7 @@ public class Baza : MonoBehaviour {
 				newCourier = Instantiate(manager.courier, transform.position, Quaternion.identity) as GameObject;
 			}
 			newCourier.transform.parent = transform.root;
-			DestroyImmediate(newCourier.GetComponent<Courier>());
+			Destroy(newCourier.GetComponent<Courier>());
 			newCourier.AddComponent<DynamiteCourier>();
 			trace.Destroy();
 			return true;

@@ -28,6 +28,7 @@ public abstract class AbstractStateSwitcher : MonoBehaviour
 		baza = manager.BazaGO.GetComponent<Baza>();
 		thisWP = GetComponent<Waypoint2>();
 		thisWP.SetStatus(Waypoint2.WPStatuses.isBrokenBuilding);
+		workers.Clear();
 		FreePositions();
 	}
 

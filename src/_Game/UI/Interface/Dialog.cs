@@ -86,7 +86,7 @@ public class Dialog : MonoBehaviour
 		lines = dialogs[number].SelectNodes("line");
 		lineNumber = 0;
 		isDialogPlaying = true;
-		paused = !withoutPause && manager != null;
+		paused = !withoutPause && manager != null && manager.curMode != LevelManager.GameMode.levelCompleted;
 		if (paused)
 		{
 			manager.SwitchToDialogPause();
@@ -117,6 +117,8 @@ public class Dialog : MonoBehaviour
 				clickController.MakeObjectsClickable();
 			if (manager.curMode == LevelManager.GameMode.dialogPause)
 				manager.SwitchToDialogPause();
+			else if (manager.curMode == LevelManager.GameMode.levelCompleted)
+				Time.timeScale = manager.normalTimeScale;
 		}
 	}
 
