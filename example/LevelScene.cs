@@ -742,7 +742,7 @@ public static class LevelScene
 	{
 		GameObject holder = Go("camer-pos-system", root, 0, 0, 0);
 		GameObject camera = Go("camera", holder, 0, 0, 0);
-		holder.transform.position = camera.transform.position = Camera.main.transform.position;
+		camera.transform.position = holder.transform.position = Camera.main.transform.position;
 		camera.transform.rotation = Camera.main.transform.rotation;
 		Dialog dialog = camera.AddComponent<Dialog>();
 		dialog.checkedMat = Mat("missionChecked");

@@ -280,7 +280,7 @@ public static class Scenes
 	{
 		GameObject holder = Make("camer-pos-system", null, 0, 0, 1, 1);
 		GameObject camera = Make("camera", holder, 0, 0, 1, 1);
-		holder.transform.position = camera.transform.position = Camera.main.transform.position;
+		camera.transform.position = holder.transform.position = Camera.main.transform.position;
 		camera.transform.rotation = Camera.main.transform.rotation;
 		return camera;
 	}

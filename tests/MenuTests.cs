@@ -165,6 +165,14 @@ public class MenuTests
 	}
 
 	[Fact]
+	public void MenuMusicLoops()
+	{
+		Game.Start();
+		Assert.True(BaseAudioSystem.Instance.GetAudioSourceStructByClip(Game.Get<MainMenu>().menuAudioClip).Source.loop);
+		Game.NoErrors();
+	}
+
+	[Fact]
 	public void SettingsFollowTheSlidersCancelPutsThemBackAndOkKeepsThemAfterRestart()
 	{
 		Game.Start();

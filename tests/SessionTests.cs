@@ -99,6 +99,18 @@ public class SessionTests
 		Game.NoErrors();
 	}
 
+	// a menu outside a level, given the back page of the level's menu
+	[Fact]
+	public void MapMenuWithTheBackPageContinues()
+	{
+		Game.Start("Map");
+		Game.Get<Interface>().InGameMenuVars.BackMenuTexture = new Texture2D(300, 400, TextureFormat.DXT1, false);
+		Game.Click("MainMenu");
+		Press("Continue");
+		Assert.DoesNotContain("Continue", EngineHost.GuiButtons);
+		Game.NoErrors();
+	}
+
 	[Fact]
 	public void LevelStartsAndTheHudFollowsTheBase()
 	{
@@ -309,6 +321,7 @@ public class SessionTests
 			Game.Start("endingVideoScene");
 			EngineHost.Wait(0.5f);
 			Assert.True(Shows("Every town is repaired."));
+			Assert.False(AudioListener.pause); // the focus came before the video started
 			EngineHost.Wait(1);
 			Assert.Equal("TitlesScene", Application.loadedLevelName);
 			Assert.StartsWith("Town Repair", EngineHost.GuiCaptions.Single());

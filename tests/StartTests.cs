@@ -17,4 +17,15 @@ public class StartTests
 		Assert.True(EngineHost.IsClickable(Game.Find("ButtonNewOk")));
 		Game.NoErrors();
 	}
+
+	// the camera object (a level's dialog sits on it) stands where the main camera does
+	[Fact]
+	public void CameraObjectStandsAtTheMainCamera()
+	{
+		foreach (string scene in new[] { "Level_1", "Map" })
+		{
+			Game.Start(scene);
+			Assert.Equal(Camera.main.transform.position, Game.Find("camera").transform.position);
+		}
+	}
 }

@@ -322,4 +322,21 @@ public class WorkerJobTests
 		Assert.False(Of<House>("brokenHouse4").stateSwitcher.orderedConstruction);
 		Game.NoErrors();
 	}
+
+	// an entry without a value (its number taken away) still shows its icon
+	[Fact]
+	public void InfoLineShowsAResourceWithoutItsValue()
+	{
+		Level();
+		InfoPanLine line = ((GameObject)UnityEngine.Object.Instantiate(manager.infoPanGO.GetComponent<InfoPan>().lineGO)).GetComponent<InfoPanLine>();
+		line.transform.parent = manager.transform;
+		line.actionLabelSTR = "need:";
+		line.resources = new[] { new InfoPanLine.ResourcesAndValues { resource = InfoPanResource.Resources.worker } }.ToList();
+		line.Init();
+		EngineHost.RunFrame();
+		InfoPanResource resource = line.GetComponentInChildren<InfoPanResource>();
+		Assert.True(resource.valueGO == null);
+		Assert.Equal("resWorker", resource.resourceGO.renderer.material.name);
+		Game.NoErrors();
+	}
 }

@@ -262,7 +262,7 @@ public class InfoPan : MonoBehaviour
 			
 			if (line != null)
 			{
-				if (line.lineWidth > maxSize)
+				if (line.lineWidth + 15 > maxSize)
 				{
 					maxSize = line.lineWidth + 15;
 				}

@@ -88,7 +88,7 @@ public class InfoPanLine : MonoBehaviour
 
 			renderers = GetRenderersRecursively(temp);
 
-			if (temp.renderer != null)
+			if (temp.renderer != null && !renderers.Contains(temp.renderer))
 			{
 				renderers.Add(temp.renderer);
 			}

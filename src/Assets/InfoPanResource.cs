@@ -89,7 +89,8 @@ public class InfoPanResource : MonoBehaviour
 	{
 		
 		neutralNumberCol = new Color(0.40784314f, 0.28235295f, 0.13725491f, 255 / 255);
-		textMesh.renderer.material.color = neutralNumberCol;
+		if (textMesh != null)
+			textMesh.renderer.material.color = neutralNumberCol;
 
 		switch(resource)
 		{

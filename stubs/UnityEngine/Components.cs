@@ -114,7 +114,8 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public float volume = 1, time;
-        internal bool isPlaying;
+        public bool loop;
+        public bool isPlaying { get; private set; }
         public void Play() { isPlaying = true; time = 0; }
     }
 

@@ -87,7 +87,7 @@ public class BaseAudioSystem
         int i = IndexOf(clip);
         if (i >= 0)
         {
-            if (!restart && sources[i].FadeTime == 0f)
+            if (!restart && sources[i].FadeTime == 0f && (!sources[i].Started || sources[i].Source.isPlaying))
             {
                 return;
             }
@@ -101,6 +101,7 @@ public class BaseAudioSystem
         AudioSourceStruct s = new AudioSourceStruct();
         s.Source = holder.AddComponent<AudioSource>();
         s.Source.clip = clip;
+        s.Source.loop = loop;
         s.Source.volume = music ? volume : volume * BaseGameSettings.Instance.VolumeSound;
         s.Music = music;
         s.Loop = loop;

@@ -19,7 +19,7 @@ public class ButtonBehaviour : MonoBehaviour
     private int fontSize = 0;
   	public bool smallButton = false;
      
-    public GUIStyle style;
+    public GUIStyle style = new GUIStyle();
     public Vector2 rectangleScale;
     private ReturnRect rectReturn;
     private Rect rect;
@@ -80,8 +80,11 @@ public class ButtonBehaviour : MonoBehaviour
             {
                 Debug.LogError(("Can't find interface in " + gameObject.name));
             }
-            style = new GUIStyle(parentInter.InGameMenuVars.labelsStyle);
-            text = parentInter.dictionary[gameObject.name] as string;
+            else
+            {
+                style = new GUIStyle(parentInter.InGameMenuVars.labelsStyle);
+                text = parentInter.dictionary[gameObject.name] as string;
+            }
         }
 
         if (gameObject.name == "Menu")
@@ -246,7 +249,7 @@ public class ButtonBehaviour : MonoBehaviour
         if (MouseUpTexture != null)
             renderer.material.mainTexture = MouseUpTexture;
         
-        if (DefaultTexture != null)
+        else if (DefaultTexture != null)
             renderer.material.mainTexture = DefaultTexture;
             
         isMouseUp = true;

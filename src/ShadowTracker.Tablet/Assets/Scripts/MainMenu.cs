@@ -93,14 +93,7 @@ public class MainMenu : MonoBehaviour
             Texture2D texLoader = new Texture2D(2048, 2048, TextureFormat.DXT1, false);
             string currentFileName = "file://" + Application.dataPath + "/../"+ mainBackgroundDirPath + "/" + mainBackgroundFileName;
             WWW loader = new WWW(currentFileName);
-            StartCoroutine(loadImageUrl(loader));
-            loader.LoadImageIntoTexture(texLoader);
-
-            if (loader.bytes.Length > 0)
-            {
-                renderer.material.SetTexture("_MainTex", texLoader);
-                
-            }
+            StartCoroutine(loadImageUrl(loader, texLoader));
         }
         catch (System.Exception)
         {
@@ -121,7 +114,7 @@ public class MainMenu : MonoBehaviour
         }
     }
 
-    IEnumerator loadImageUrl(WWW www)
+    IEnumerator loadImageUrl(WWW www, Texture2D texLoader)
 	{
 		yield return www;
 		
@@ -129,7 +122,17 @@ public class MainMenu : MonoBehaviour
 		{
 			Debug.LogError("WWW Error: "+www.error);
 		}
+		else if (www.bytes.Length > 0)
+		{
+			www.LoadImageIntoTexture(texLoader);
+			renderer.material.SetTexture("_MainTex", texLoader);
+		}
 	}
+
+    void OnDestroy()
+    {
+        ButtonBehaviour.OnStaticButtonClick -= OnButtonClick;
+    }
 
     #endregion
 

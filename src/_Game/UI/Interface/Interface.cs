@@ -345,7 +345,7 @@ public class Interface : MonoBehaviour
 		// label
 		GUI.Label(new Rect(
 			pivotScreen.x + InGameMenuVars.menuLabelOffset.x, pivotScreen.y + InGameMenuVars.menuLabelOffset.y, 
-			InGameMenuVars.settingsLabelsSize.x, InGameMenuVars.settingsLabelsSize.x),
+			InGameMenuVars.settingsLabelsSize.x, InGameMenuVars.settingsLabelsSize.y),
 			dictionary["Menu"] as string, styleBiger);
 		
 		GUI.enabled = InGameCurrentPage == InGamePage.Main;
@@ -363,7 +363,8 @@ public class Interface : MonoBehaviour
 				{
 					case 0: // Continue
 						_showInGameMenu = false;
-						_manager.SwitchToMenuPause();
+						if (_manager != null)
+							_manager.SwitchToMenuPause();
 						break;
 					case 1: // Restart
 						_actionToDo = () => { Application.LoadLevel(Application.loadedLevel); };
@@ -430,7 +431,7 @@ public class Interface : MonoBehaviour
 		}
 		GUI.Label(new Rect(
 				pivotScreen.x + InGameMenuVars.settingsLabelOffset.x, pivotScreen.y + InGameMenuVars.settingsLabelOffset.y, 
-				InGameMenuVars.settingsLabelsSize.x, InGameMenuVars.settingsLabelsSize.x),
+				InGameMenuVars.settingsLabelsSize.x, InGameMenuVars.settingsLabelsSize.y),
 				dictionary["SettingsGround"] as string, styleBiger);
 
 		// volume sliders

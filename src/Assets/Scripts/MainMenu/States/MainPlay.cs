@@ -218,7 +218,7 @@ public class MainPlay : IMainMenu
     public void OnSliderDrag(object sender, float percentage)
     {
         _beginNameIndex =
-            System.Convert.ToInt16((BasePlayer.Instance.PlayerDic.Count - GuiTextList.Length)*percentage);
+            System.Convert.ToInt16(System.Math.Max(0, BasePlayer.Instance.PlayerDic.Count - GuiTextList.Length)*percentage);
         ShowNames();
     }
 
@@ -320,9 +320,9 @@ public class MainPlay : IMainMenu
                 var sb = (SliderBehaviour) SliderObject.GetComponent(typeof (SliderBehaviour));
                 sb.SetPercentage(0f);
                 OnSliderDrag(SliderObject, 0f);
-                _setelctedPlayer = BasePlayer.Instance.ActivePlayer;
-                _selectedLine = 0;
             }
+            _setelctedPlayer = BasePlayer.Instance.ActivePlayer;
+            _selectedLine = 0;
 	    }
 	    else
 	    {

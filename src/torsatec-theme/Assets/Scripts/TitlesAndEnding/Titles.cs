@@ -80,7 +80,7 @@ public class Titles : MonoBehaviour
 
 	public string GetTitles(string file_name)
 	{
-		XmlTextReader reader = new XmlTextReader(file_name);
+		using XmlTextReader reader = new XmlTextReader(file_name);
 		reader.XmlResolver = null;
 		if (reader.ReadToFollowing("Titles"))
 		{

@@ -146,7 +146,7 @@ public class Videoplayer : MonoBehaviour {
 
 	void OnApplicationFocus(bool focus)
 	{
-		if (focus && _startVideo)
+		if (focus)
 		{
 			AudioListener.pause = false;
 			AudioListener.volume = 1.0f;
@@ -266,7 +266,7 @@ public class Videoplayer : MonoBehaviour {
 	{
 		bool correctScene = false;
 		List<string> subs = new List<string>();
-		XmlTextReader reader = new XmlTextReader(file_name);
+		using XmlTextReader reader = new XmlTextReader(file_name);
 		reader.XmlResolver = null;
 		if (reader.ReadToFollowing("Subs"))
 		{
