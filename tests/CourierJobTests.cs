@@ -76,6 +76,18 @@ public class CourierJobTests
 		Game.NoErrors();
 	}
 
+	// a house whose deliveries were not handed their house in the scene finds it and comes to need food
+	[Fact]
+	public void DeliveriesFindTheirHouseThemselves()
+	{
+		Level(1);
+		DeliveriesManager house = Of<DeliveriesManager>("house1");
+		house.houseObj = null;
+		WaitFor(() => house.status == Need.haveNeedOnce, 20, "house needs food");
+		Assert.Equal(Of<House>("house1"), house.houseObj);
+		Game.NoErrors();
+	}
+
 	[Fact]
 	public void TwoFreeHousesArePairedForMailAndTheLetterIsCarried()
 	{
@@ -137,6 +149,22 @@ public class CourierJobTests
 		Game.NoErrors();
 	}
 
+	// the tutorial's sender is a house that waits for a letter itself: that pair is undone, its sender freed
+	[Fact]
+	public void TutorialMailFromAHouseWaitingForALetter()
+	{
+		Level(1);
+		DeliveriesManager house1 = Of<DeliveriesManager>("house1"), house2 = Of<DeliveriesManager>("house2"), house3 = Of<DeliveriesManager>("house3");
+		Assert.True(baza.OrganizeMailDeliveryForTutorial(house1, house2));
+		Assert.True(baza.OrganizeMailDeliveryForTutorial(house2, house3));
+		Assert.Equal(Need.defaultStatus, house1.status);
+		Assert.Null(house1.recieverDM);
+		Assert.Equal(Need.haveMail, house2.status);
+		Assert.Equal(house3, house2.recieverDM);
+		Assert.Equal(house2, house3.senderDM);
+		Assert.Equal(Need.needMail, house3.status);
+	}
+
 	[Fact]
 	public void ReadyUtilityChargeDraggedToTheBaseIsBroughtDoubleForAFullyUpgradedHouse()
 	{
@@ -152,6 +180,22 @@ public class CourierJobTests
 		Assert.Equal(1000 + 2 * manager.utilityCharge, baza.goldValue);
 		Assert.False(house.utilityChargeReady);
 		Assert.False(house.utilityChargeCourierSend);
+		Game.NoErrors();
+	}
+
+	// a charge about to spoil blinks by turning its icon; sent for, the icon faces the player again
+	[Fact]
+	public void ABlinkingChargeIconTurnsBackWhenItsCourierIsSent()
+	{
+		Level(5);
+		House house = Of<House>("house1");
+		Transform icon = Game.Find("house1/money").transform;
+		house.SetStatus(House.HouseStates.fullyUpgraded);
+		WaitFor(() => house.utilityChargeReady && Math.Abs(icon.localRotation.y) > 0.5f, manager.utilityChargeTime + manager.utilityChargeLifeTime, "icon turned");
+		Drag("house1/money", "baza");
+		EngineHost.RunFrame();
+		Assert.True(house.utilityChargeCourierSend);
+		Assert.Equal(Quaternion.identity, icon.localRotation);
 		Game.NoErrors();
 	}
 
@@ -231,6 +275,18 @@ public class CourierJobTests
 		Assert.True(Shows(manager.dialog.dialogs[2].SelectNodes("line")[0].InnerText));
 		WaitFor(() => thug == null && CouriersBack(), 30, "thug gone, courier back");
 		Assert.Equal(1000 - manager.banditPenaltySize, baza.goldValue);
+		Game.NoErrors();
+	}
+
+	// a thug set up without a direction to leave by starts all the same
+	[Fact]
+	public void AThugWithoutALeaveDirectionStarts()
+	{
+		Level(7);
+		GameObject second = (GameObject)UnityEngine.Object.Instantiate(Game.Find("thug"));
+		second.transform.parent = Game.Find("thug").transform.parent;
+		second.GetComponent<Thug>().directionToGoAway = null;
+		EngineHost.RunFrame();
 		Game.NoErrors();
 	}
 

@@ -125,6 +125,18 @@ public class WorkerJobTests
 		Game.NoErrors();
 	}
 
+	// a hole is ordered at its own price, also where a block would cost more than the gold at hand
+	[Fact]
+	public void AHoleIsPaidAtItsOwnPrice()
+	{
+		Level();
+		manager.blockCleanCost = baza.goldValue + 1;
+		Order("dirt1", "dirt1/clean");
+		Assert.Equal(1000 - manager.holeCleanCost, baza.goldValue);
+		Assert.Single(baza.workersOutside);
+		Game.NoErrors();
+	}
+
 	[Fact]
 	public void AWorkerStillOutsideTakesTheNextJob()
 	{

@@ -93,7 +93,7 @@ public class ClickDeliveryIcon : MonoBehaviour
             house = GetHouse();
         }
 
-        if (isMouseOver && !market.IsClickDeliveryStarted &&
+        if (isMouseOver && market != null && !market.IsClickDeliveryStarted &&
             gameObject.layer == 0 && !wayToBlockedHouseShowed)
         {
             deliveriesManager.OrderClickDelivery();
@@ -112,7 +112,7 @@ public class ClickDeliveryIcon : MonoBehaviour
             {
                 if (deliveriesManager.IsClickDeliveryStarted || (market != null && market.showNegativeInfoPan))
                 {
-                    if (!prevFrameIsClickDeliveryStarted)
+                    if (!prevFrameIsClickDeliveryStarted || wayFromMarket == null)
                     {
                         prevFrameIsClickDeliveryStarted = true;
                         Baza baza = manager.BazaGO.GetComponent<Baza>();
@@ -125,7 +125,7 @@ public class ClickDeliveryIcon : MonoBehaviour
 
                     wayFromMarketBlocked = false;
                     //check, can way from market to house be created
-                    if (wayFromMarket.Count > 0)
+                    if (wayFromMarket != null && wayFromMarket.Count > 0)
                     {
                         foreach (Waypoint2 wp in wayFromMarket)
                         {
@@ -301,6 +301,7 @@ public class ClickDeliveryIcon : MonoBehaviour
 			List<Waypoint2> wayFromWarehouse2 = CommonActs.makeWay(marketWP, houseWP);
 			wss.ShowWay(wayFromWarehouse2, WayShowingSystem.WayType.simple, out traceRenderer);
 			traceRenderer.Show(false);
+			pathDeliveryRendered = true;
         }
         if (infoPanGO == null && infoPanPos != null)
         {

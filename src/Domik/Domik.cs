@@ -376,7 +376,7 @@ public class Domik : MonoBehaviour {
         }
 
         Market m = FindObjectOfType(typeof(Market)) as Market;
-        Waypoint2 wpMarket = m.GetComponent<Waypoint2>();
+        Waypoint2 wpMarket = m ? m.GetComponent<Waypoint2>() : null;
         importantPoints.Clear();
         constructedWay = new List<Waypoint2>();
         if (!redrawConstructedWay(wpMarket)) {

@@ -237,7 +237,7 @@ public class Baza : MonoBehaviour {
 	//cost money
 	public bool SendWorker(Waypoint2 targetWP)
 	{
-		if (goldValue >= manager.blockCleanCost)
+		if (targetWP.isDirt ? goldValue >= manager.holeCleanCost && oreValue >= manager.holeCleanOreCost : goldValue >= manager.blockCleanCost)
 		{
 			bool created = false;
 			GameObject workerGO = ChooseOrCreateWorker(targetWP, out created);
@@ -919,8 +919,7 @@ public class Baza : MonoBehaviour {
 					Debug.LogError("Cannot organize mail. Sender and reciever are already bisy in delivering mail");
 					return false;
 				}
-				sender.recieverDM.senderDM = null;
-				sender.recieverDM = null;
+				sender.EndMailDelivery();
 			}
 		}
 		sender.status = DeliveriesManager.DeliveriesManagerStatuses.haveMail;
@@ -968,7 +967,7 @@ public class Baza : MonoBehaviour {
 		}
 
 		//Do we have a house waiting for new mail? Produce it!
-		if (firstServingLine.Count > 0)
+		if (firstServingLine.Count > 0 && mailDeliveryFreeHouses.Count > 0)
 		{
 			DeliveriesManager dmSender = null;
 			DeliveriesManager dmReciever = null;

@@ -105,11 +105,20 @@ public class Monster : MonoBehaviour {
 				}
 			}
 			break;
+		case MonsterStatuses.releasing:
+			if (!animation.IsPlaying("release")) {
+				SetStatus(MonsterStatuses.idle);
+			}
+			break;
 		}
 	}
 
 	public void SetStatus (MonsterStatuses newStatus) {
 		switch (newStatus) {
+		case MonsterStatuses.idle:
+			status = MonsterStatuses.idle;
+			timerShake = 0;
+			break;
 		case MonsterStatuses.swinging:
 			status = MonsterStatuses.swinging;
 			animation.CrossFade("swing");

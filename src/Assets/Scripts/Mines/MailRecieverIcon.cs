@@ -37,7 +37,7 @@ public class MailRecieverIcon : MonoBehaviour {
 	
 		// Update is called once per frame
 		void Update() {
-								if (manager.curMode == LevelManager.GameMode.def) {
+								if (manager.curMode == LevelManager.GameMode.def && deliveriesManager != null) {
 										if ((deliveriesManager.status == DeliveriesManager.DeliveriesManagerStatuses.needMail) && mailDeliveryIcon == null && deliveriesManager.senderDM != null)
 												mailDeliveryIcon = deliveriesManager.senderDM.GetComponentInChildren<MailDeliveryIcon>();
 										if (deliveriesManager.status != DeliveriesManager.DeliveriesManagerStatuses.needMail)

@@ -71,8 +71,8 @@ public class Thug : MonoBehaviour
 		small_bag.active = false;
 		
 		thugMover = thug.GetComponent<SimpleObjectMover>();
-		thugMover.destinationWP = directionToGoAway.GetComponent<Waypoint2>();
-		if (thugMover.destinationWP == null)
+		thugMover.destinationWP = directionToGoAway != null ? directionToGoAway.GetComponent<Waypoint2>() : null;
+		if (thugMover.destinationWP == null && directionToGoAway != null)
 		{
 			WPContainer wpc = baza.wpContGO.GetComponent<WPContainer>();
 			if (wpc != null)

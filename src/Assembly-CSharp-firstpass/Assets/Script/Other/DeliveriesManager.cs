@@ -125,6 +125,13 @@ public class DeliveriesManager : MonoBehaviour
     
     void Update()
     {
+        if (manager == null) {
+            manager = CommonActs.GetManager(this);
+        }
+        if (houseObj == null) {
+            houseObj = gameObject.GetComponent<House>();
+        }
+
 	    if (houseObj.stateSwitcher.orderedConstruction) {
 		    readyToMail = false;
 	    } else {
@@ -142,13 +149,6 @@ public class DeliveriesManager : MonoBehaviour
 		    }
 	    }
 
-
-        if (manager == null) {
-            manager = CommonActs.GetManager(this);
-        }
-        if (houseObj == null) {
-            houseObj = gameObject.GetComponent<House>();
-        }
 
         if (ServingCourier && status == DeliveriesManagerStatuses.haveNeedOnce) {
             status = DeliveriesManagerStatuses.servedNeedOnce;
@@ -271,7 +271,7 @@ public class DeliveriesManager : MonoBehaviour
         }
 		
         Market market = FindObjectOfType(typeof(Market)) as Market;
-        Waypoint2 bazaWP = market.GetComponent<Waypoint2>();
+        Waypoint2 bazaWP = market ? market.GetComponent<Waypoint2>() : null;
 
         importantPoints.Clear();
         constructedWay = new List<Waypoint2>();

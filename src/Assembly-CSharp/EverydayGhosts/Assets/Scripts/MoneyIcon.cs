@@ -231,7 +231,7 @@ public class MoneyIcon : MonoBehaviour
 	{
 		gameObject.transform.localScale = new Vector3(origSize, origSize, 1);
 		Quaternion localRot = gameObject.transform.localRotation;
-		localRot.y = 0;
+		localRot.eulerAngles = new Vector3(localRot.eulerAngles.x, 0, localRot.eulerAngles.z);
 		gameObject.transform.localRotation = localRot;
 	}
 	private void IconOn()
@@ -297,10 +297,10 @@ public class MoneyIcon : MonoBehaviour
 			if (infoPanGO)
 			{
 				Destroy(infoPanGO);
-				infoPanGO = CommonActs.InstantiateInfoPan(transform, house.gameObject);
-				baza.dialog.ShowMessageInfoPanel(0, 0, 0, 1, infoPanGO); 
-				infoPanTimer = Time.deltaTime;
 			}
+			infoPanGO = CommonActs.InstantiateInfoPan(transform, house.gameObject);
+			baza.dialog.ShowMessageInfoPanel(0, 0, 0, 1, infoPanGO); 
+			infoPanTimer = Time.deltaTime;
 		}
 	} 
 	

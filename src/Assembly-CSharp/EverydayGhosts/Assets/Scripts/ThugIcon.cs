@@ -102,7 +102,7 @@ public class ThugIcon : AbstractHouseIcon
 			
 			foreach( GameObject cour in baza.couriersOutside )
 			{
-				if (cour.GetComponent<Courier>()._PersStatus == Courier.PersStatus.goingToPay)
+				if (cour.GetComponent<Courier>()._PersStatus == Courier.PersStatus.goingToPay && cour.GetComponent<Courier>().target == thug.GetComponent<Waypoint2>())
 				{
 					thug.WaitingForPay(cour);
 				}

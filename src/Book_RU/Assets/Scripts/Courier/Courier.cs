@@ -408,7 +408,7 @@ public class Courier : MonoBehaviour
                     else
                         animationObj_cargos.rum.renderer.enabled = true;
                     waitingMaxTime = manager.giftTakingTime;
-                    StartCoroutine(Wait(0, waitFor));
+                    StartCoroutine(Wait(0, manager.giftTakingTime));
                 }
                 else if (dist <= distOfTouch)
                 {
@@ -882,8 +882,8 @@ public class Courier : MonoBehaviour
             animationObj_cargos.medium_bag.renderer.enabled = true;
             animationObj_cargos.small_bag.renderer.enabled = false;
         }else{
-            animationObj_cargos.small_bag.renderer.enabled = false;
-            animationObj_cargos.medium_bag.renderer.enabled = true;
+            animationObj_cargos.small_bag.renderer.enabled = true;
+            animationObj_cargos.medium_bag.renderer.enabled = false;
         }
         waitingTimer = 0;
         waitingMaxTime = animationObj.animation["pay"].length;
@@ -971,7 +971,7 @@ public class Courier : MonoBehaviour
     public void GoToPay(Waypoint2 thug)
     {
 
-        if (target.GetComponent<Workshop>() != null)
+        if (thug.GetComponent<Workshop>() != null)
         {
             persStatus = PersStatus.goingToPayInWorkroom;
         }

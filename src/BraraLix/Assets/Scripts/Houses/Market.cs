@@ -388,6 +388,8 @@ public class Market : MonoBehaviour {
                 if (baza.goldValue < proposal.gold || (this.baza.couriersAvailable + this.baza.GetFreeCouriersGOList().Count) < 1)
                 {
                     int[] values = new int[4];
+                    if (infoPanGO)
+                        Destroy(infoPanGO);
                     infoPanGO = CommonActs.InstantiateInfoPan(this.transform, this.gameObject);
 
                     if (proposal.gold > baza.goldValue)
@@ -406,6 +408,8 @@ public class Market : MonoBehaviour {
                 if (baza.oreValue < proposal.ore || (this.baza.couriersAvailable + this.baza.GetFreeCouriersGOList().Count) < 1)
                 {
                     int[] values = new int[4];
+                    if (infoPanGO)
+                        Destroy(infoPanGO);
                     infoPanGO = CommonActs.InstantiateInfoPan(this.transform, this.gameObject);
 
                     if (proposal.ore > baza.oreValue)
