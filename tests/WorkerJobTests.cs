@@ -265,12 +265,45 @@ public class WorkerJobTests
 		Order("watermill", "watermill/repair");
 		Assert.Equal(5000 - manager.watermillRepairGoldPrice, baza.goldValue);
 		Assert.Equal(500 - manager.watermillRepairOrePrice, baza.oreValue);
+		// an order that went through shows no panel of what is lacking
+		Assert.Null(Refusal());
 		WaitFor(() => watermill.currentState == Watermill.States.IsFixed, manager.timeToRepairWatermill + 20, "watermill repaired");
 		Assert.True(watermill.WatermillWheel.active);
 		Texture frame = watermill.WatermillWheel.renderer.material.mainTexture;
 		EngineHost.Wait(0.2f);
 		Assert.NotSame(frame, watermill.WatermillWheel.renderer.material.mainTexture);
 		WaitFor(AllBack, 30, "workers back");
+		// a later upgrade of the repaired watermill ends too
+		baza.oreValue = manager.watermillUpgradeOrePrice;
+		manager.timeToUpgradeWatermill = 3;
+		watermill.switcher.upgrade();
+		WaitFor(() => watermill.currentState == Watermill.States.IsUpgraded, manager.timeToUpgradeWatermill + 20, "watermill upgraded");
+		WaitFor(AllBack, 30, "workers back");
+		Game.NoErrors();
+	}
+
+	[Fact]
+	public void ElectricityIconStaysDarkWhileItsWayIsBlocked()
+	{
+		Level(gold: 5000, workers: 3);
+		Order("waterPowerPlant", "waterPowerPlant/build");
+		WaitFor(() => Of<PowerPlant>("waterPowerPlant").status == PowerPlant.PowerPlantStatuses.ready, manager.powerPlantBuildTime + 20, "plant built");
+		WaitFor(AllBack, 30, "workers back");
+		baza.oreValue = 500;
+		// without the ends of the town and the street from m3 to m4 the way to house1 passes the road block
+		Waypoint2.removeNeighbor(Of<Waypoint2>("m3"), Of<Waypoint2>("m4"));
+		Waypoint2.removeNeighbor(Of<Waypoint2>("m4"), Of<Waypoint2>("m3"));
+		foreach (Waypoint2 end in new[] { Of<Waypoint2>("w1"), Of<Waypoint2>("e1") })
+			foreach (Waypoint2 street in end.neighbors.ToList())
+			{
+				Waypoint2.removeNeighbor(end, street);
+				Waypoint2.removeNeighbor(street, end);
+			}
+		Game.Click("house1");
+		EngineHost.Wait(2);
+		GameObject el = Game.Find("house1/el");
+		Assert.Equal(0, el.layer);
+		Assert.Equal("house1/elDark", el.renderer.material.name);
 		Game.NoErrors();
 	}
 
@@ -288,6 +321,22 @@ public class WorkerJobTests
 		Assert.Equal(RepairedBridge.RepairedBridgeStatuses.defStatus, bridge.GetComponent<RepairedBridge>().status);
 		Assert.Empty(CommonActs.CheckWayIsPassable(CommonActs.makeWay(home, island)));
 		WaitFor(AllBack, 30, "workers back");
+		Game.NoErrors();
+	}
+
+	[Fact]
+	public void BridgeOfOneSpriteIsRepairedStageByStage()
+	{
+		Level(workers: 3);
+		BrokenBridge broken = Of<BrokenBridge>("brokenBridge");
+		broken.spriteObjs.RemoveAt(1);
+		broken.constructMaxTime = 12;
+		Order("brokenBridge", "brokenBridge/repair");
+		WaitFor(() => broken.status == BrokenBridge.BrokenBridgeStatuses.repairing, 20, "workers repair");
+		EngineHost.Wait(7);
+		Assert.Equal("bridge3", broken.spriteObjs[0].renderer.material.name);
+		WaitFor(() => broken.status == BrokenBridge.BrokenBridgeStatuses.repaired, 10, "bridge repaired");
+		Assert.Equal("bridge5", broken.spriteObjs[0].renderer.material.name);
 		Game.NoErrors();
 	}
 

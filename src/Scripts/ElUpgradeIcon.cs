@@ -59,6 +59,7 @@ public class ElUpgradeIcon : AbstractHouseIcon
 		}
 		if (manager.curMode == LevelManager.GameMode.def || manager.curMode == LevelManager.GameMode.dialogPause) {
 						if (house.highlight.IsSelected) {
+								hasPowerPlant = false;
 								for (int i = 0; i < house.powerPlants.Count; i++) {
 										PowerPlant pp = house.powerPlants [i];
 										if (pp == null) {
@@ -132,7 +133,7 @@ public class ElUpgradeIcon : AbstractHouseIcon
 						}
 				}
 		if (gameObject.layer == 0) {
-			if (prevFrameDefMat != (!cantBeClicked && wayClear)) {
+			if (prevFrameDefMat != (!cantBeClicked && wayClear) || !prevFrameDefMat) {
                 SwitchIconMat();
 			}
 		}

@@ -111,11 +111,11 @@ public class HireCharacterIcon : MonoBehaviour
 			if (manager.courierPrice > baza.goldValue) {
 				if (infoPanGO) {
 					Destroy(infoPanGO);
-					infoPanGO = CommonActs.InstantiateInfoPan(transform, this.gameObject);
-					infoPanGO.transform.parent = manager.transform;
-					baza.dialog.ShowMessageInfoPanel(manager.courierPrice, 0, 0, 0, infoPanGO);
-					infoPanTimer = Time.deltaTime;
 				}
+				infoPanGO = CommonActs.InstantiateInfoPan(transform, this.gameObject);
+				infoPanGO.transform.parent = manager.transform;
+				baza.dialog.ShowMessageInfoPanel(manager.courierPrice, 0, 0, 0, infoPanGO);
+				infoPanTimer = Time.deltaTime;
 			} else {
 				baza.HireCourier ();
 				hireCourier.collider.enabled = false;
@@ -128,11 +128,11 @@ public class HireCharacterIcon : MonoBehaviour
 			if (manager.workerPrice > baza.goldValue) {
 				if (infoPanGO) {
 					Destroy(infoPanGO);
-					infoPanGO = CommonActs.InstantiateInfoPan(transform, this.gameObject);
-					infoPanGO.transform.parent = manager.transform;
-					baza.dialog.ShowMessageInfoPanel(manager.workerPrice, 0, 0, 0, infoPanGO);
-					infoPanTimer = Time.deltaTime;
 				}
+				infoPanGO = CommonActs.InstantiateInfoPan(transform, this.gameObject);
+				infoPanGO.transform.parent = manager.transform;
+				baza.dialog.ShowMessageInfoPanel(manager.workerPrice, 0, 0, 0, infoPanGO);
+				infoPanTimer = Time.deltaTime;
 			} else {
 				baza.HireWorker ();
 				hireCourier.collider.enabled = false;

@@ -69,8 +69,8 @@ public class BrokenBridge : MonoBehaviour
             }
             else
             {
-                int currentMatsCount = Mathf.RoundToInt((constructTimer / constructMaxTime) * (bridgeMats.Count / spriteObjs.Count));
-                if (currentMatsCount%2 == 0)
+                int currentMatsCount = Mathf.RoundToInt((constructTimer / constructMaxTime) * (bridgeMats.Count - spriteObjs.Count));
+                if (currentMatsCount % spriteObjs.Count == 0)
                 {
                     Debug.Log("StartMatCount: " + currentMatsCount);
                     for (int i = 0; i < spriteObjs.Count; i++)
@@ -207,7 +207,7 @@ public class BrokenBridge : MonoBehaviour
 	
 	public void OnWorkerArrived(Worker newWorker)
 	{
-		int indx = Mathf.FloorToInt(Random.value * (unusedPositions.Count - 1));
+		int indx = Random.Range(0, unusedPositions.Count);
 		GameObject posGO = unusedPositions[indx];
 		unusedPositions.RemoveAt(indx);
 		newWorker.target = posGO.GetComponent<Waypoint2>();

@@ -38,7 +38,7 @@ public class HighlightBlock : MonoBehaviour
 				return;
 			}
 			span = System.DateTime.Now - timer;
-			floatSpan = span.Seconds + span.Milliseconds / 1000f;
+			floatSpan = (float)span.TotalSeconds;
 			if (floatSpan >= targetTime)
 			{
 				target.MakeInvisible();

@@ -32,8 +32,8 @@ public class Scaffold : MonoBehaviour {
         {
             buildingStarted = true;
             buildingTime = stateSwitcher.ConstructingTime;
-            timeBetweenShowingItems = (buildingTime * (persentOfTimeToShowAllItems / 100f)) / (objectsOfScaffold.Count - 1);
-            timeBetweenHidingItems = (buildingTime * (persentOfTimeToHideAllItems / 100f)) / (objectsOfScaffold.Count - 1);
+            timeBetweenShowingItems = (buildingTime * (persentOfTimeToShowAllItems / 100f)) / System.Math.Max(objectsOfScaffold.Count - 1, 1);
+            timeBetweenHidingItems = (buildingTime * (persentOfTimeToHideAllItems / 100f)) / System.Math.Max(objectsOfScaffold.Count - 1, 1);
             timeWaitingBetweenShowAndHide = buildingTime - (timeBetweenHidingItems * (objectsOfScaffold.Count - 1)) - timeBetweenShowingItems * (objectsOfScaffold.Count - 1);
             StartCoroutine(ShowAndHideItems());
         }

@@ -47,8 +47,8 @@ public class University : AbstractWorkerAssignableBuilding
         unusedPos.AddRange(buildPos);
         currentProductionTime = 0;
         base.Start();
-        minGoldPrice = Mathf.RoundToInt(totalGoldPrice / NumberBuildingStages);
-        minOrePrice = Mathf.RoundToInt(totalOrePrice / NumberBuildingStages);
+        minGoldPrice = Mathf.RoundToInt((float)totalGoldPrice / NumberBuildingStages);
+        minOrePrice = Mathf.RoundToInt((float)totalOrePrice / NumberBuildingStages);
         _payPercantage = 1f / NumberBuildingStages;
         if (transform.GetComponent<TunnelLvl22>() != null && manager.levelNumber == 22)
         {
@@ -193,7 +193,7 @@ public class University : AbstractWorkerAssignableBuilding
         int n;
         if (unusedPos.Count > 1)
         {
-            n = Random.Range(0, unusedPos.Count - 1);
+            n = Random.Range(0, unusedPos.Count);
         }
         else
         {

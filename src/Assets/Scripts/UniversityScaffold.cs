@@ -30,7 +30,7 @@ public class UniversityScaffold : MonoBehaviour {
                     int n = Mathf.RoundToInt((timer/(buildingTime * presentOfTimeShowing)) * (objectsOfScaffold.Count - 1));
                     if (n != currentItemNum)
                     {
-                        if (objectsOfScaffold.Count > n && n > 0)
+                        if (objectsOfScaffold.Count > n && n >= 0)
                         {
                             objectsOfScaffold[n].renderer.enabled = true;
                         }
@@ -42,7 +42,7 @@ public class UniversityScaffold : MonoBehaviour {
                     int n = Mathf.RoundToInt((timer - (buildingTime - (buildingTime * presentOfTimeHiding))) / (buildingTime * presentOfTimeHiding) * (objectsOfScaffold.Count - 1));
                     if (n != currentItemNum)
                     {
-                        if (objectsOfScaffold.Count > n && n > 0)
+                        if (objectsOfScaffold.Count > n && n >= 0)
                         {
                             objectsOfScaffold[n].renderer.enabled = false;
                         }

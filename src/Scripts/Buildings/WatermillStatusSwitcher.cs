@@ -65,6 +65,7 @@ public class WatermillStatusSwitcher : MonoBehaviour
 			watermill.dustStorm.particleEmitter.maxEmission = 0;
 
 			ended = true;
+			currentState = States.doingNothing;
 		}
 #region construct
 
@@ -145,6 +146,7 @@ public class WatermillStatusSwitcher : MonoBehaviour
 		void StartProcess()
 		{	
 			constructTimer = 0;
+			ended = false;
 			currentState = States.inProcess;
 			for (int i=0;i<workers.Count;i++)
 			{

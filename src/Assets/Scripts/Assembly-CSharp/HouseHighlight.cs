@@ -36,8 +36,8 @@ public class HouseHighlight : DefHighlight
     {
         if (highlightSprite != null) {
             highlightSprite.layer = 8;
+            highlightSprite.renderer.material = matAlpha;
         }
-        highlightSprite.renderer.material = matAlpha;
     }
 
     private void ShowWaterHighlight()

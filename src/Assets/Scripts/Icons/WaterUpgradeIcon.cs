@@ -163,7 +163,7 @@ public class WaterUpgradeIcon : AbstractHouseIcon
 
 			if (gameObject.layer == LayerMask.NameToLayer ("Default"))
 			{
-				if (prevFrameDefMat != (!cantBeClicked && wayClear))
+				if (prevFrameDefMat != (!cantBeClicked && wayClear) || !prevFrameDefMat)
 				{
 					SwitchIconMat();
 				}

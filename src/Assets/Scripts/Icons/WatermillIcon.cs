@@ -111,6 +111,10 @@ public class WatermillIcon : AbstractHouseIcon {
 				if (wss.currentState != WatermillStatusSwitcher.States.inProcess) 
 				{
 					wss.fix();
+					if (wss.currentState == WatermillStatusSwitcher.States.waitingWorkers)
+					{
+						return;
+					}
 
 					Baza pl = manager.BazaGO.GetComponent <Baza>();
 

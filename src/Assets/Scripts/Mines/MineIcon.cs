@@ -60,6 +60,8 @@ public class MineIcon : MonoBehaviour {
 	
 				// Update is called once per frame
 				void Update () {
+					if (mine == null)
+						return;
 					// choose proper icon color
 					if (mine.mineProgress < 1 && mine.status != Mine.Status.waiting)
 						renderer.material = moneyIconDarkMat;

@@ -226,7 +226,7 @@ public class HouseStateSwitcher : MonoBehaviour {
         int randIndex;
         if (unusedPositions.Count > 1)
         {
-            randIndex = Random.Range(0, unusedPositions.Count - 1);
+            randIndex = Random.Range(0, unusedPositions.Count);
         }
         else randIndex = 0;
         GameObject pos = unusedPositions[randIndex];
