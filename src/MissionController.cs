@@ -162,6 +162,7 @@ public class MissionController : MonoBehaviour
                     case XmlNodeType.EndElement:
                         if (textReader.Name == "levelDescriptions")
                         {
+                            textReader.Close();
                             return;
                         }
                         break;
@@ -173,5 +174,6 @@ public class MissionController : MonoBehaviour
         {
             Debug.LogError("can't find levels descriptions");
         }
+        textReader.Close();
     }
 }

@@ -259,6 +259,29 @@ public class ProductionTests
 		Game.NoErrors();
 	}
 
+	// the beach needs two builders: with three at work, one sent home leaves the other two building
+	[Fact]
+	public void BeachGoesOnWhenOneOfThreeBuildersIsSentHome()
+	{
+		Town();
+		BeachLvl31 beach = Game.Find("beach").GetComponent<BeachLvl31>();
+		Game.Click("baza");
+		Game.Click("hireWorker");
+		WaitFor(() => baza.workersAvailable == 3, 15);
+		for (int i = 0; i < 3; i++)
+		{
+			Game.Click("beach");
+			Game.Click("beach/miner" + i);
+		}
+		WaitFor(() => beach.workersWorking == 3, 15);
+		Game.Click("beach");
+		Game.Click("beach/miner0");
+		EngineHost.RunFrame();
+		Assert.Equal(2, beach.workersWorking);
+		Assert.Equal(University.Status.production, beach.status);
+		Game.NoErrors();
+	}
+
 	// level 35: its airport is a workshop, paid for with the town's first money
 	[Fact]
 	public void WorkshopIsPaidByACourier()

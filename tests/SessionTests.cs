@@ -193,6 +193,21 @@ public class SessionTests
 		Game.NoErrors();
 	}
 
+	// the pause menu closed over the level's dialog gives back the dialog's pause, not the running game
+	[Fact]
+	public void PauseMenuClosedOverADialogLeavesTheDialogPaused()
+	{
+		Game.Start("Level_1");
+		LevelManager manager = Game.Get<LevelManager>();
+		EngineHost.PressKey(KeyCode.Escape);
+		Press("Continue");
+		Assert.Equal(LevelManager.GameMode.dialogPause, manager.curMode);
+		Assert.True(Time.timeScale < 0.001f);
+		CloseDialog();
+		Assert.Equal(1, Time.timeScale);
+		Game.NoErrors();
+	}
+
 	[Fact]
 	public void PauseMenuRestartMapAndMainMenuAskFirst()
 	{
@@ -272,6 +287,25 @@ public class SessionTests
 			else
 				Assert.True(level.Points == 100000 && level.levelAward == BaseLevel.LevelAward.bronze);
 		}
+		Game.NoErrors();
+	}
+
+	// past the goal time, a later finish scores less
+	[Fact]
+	public void ALaterFinishScoresLess()
+	{
+		int[] points = new int[2];
+		for (int i = 0; i < 2; i++)
+		{
+			Profile(0);
+			Game.Restart("Level_1", true);
+			CloseDialog();
+			Game.Get<LevelManager>().levelGoalTime = 1;
+			EngineHost.Wait(2 + 10 * i);
+			EndLevel();
+			points[i] = BasePlayer.Instance.ActivePlayer.Levels.Single().Points;
+		}
+		Assert.True(points[1] < points[0], points[1] + " after " + points[0]);
 		Game.NoErrors();
 	}
 

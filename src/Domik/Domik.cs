@@ -129,7 +129,7 @@ public class Domik : MonoBehaviour {
                     }
 
                     //если нажата кнопка мыши и курьер т.е. маршрут может быть выбран
-                    if (Input.GetMouseButton(0) && WayCanBeChosen(wayIndex)) {
+                    if (Input.GetMouseButton(0) && foundLR && WayCanBeChosen(wayIndex)) {
                         selectedWay = possibleWays[wayIndex];
                         if (!ServingCourier) {
                             baza.AssignCourierToDomik(GetComponent<Waypoint2>(), selectedWay);  //посылаем сигнал в БАЗУ отправить свободного курьера по этому маршруту

@@ -204,7 +204,7 @@ public class Statistics : MonoBehaviour
 		if (manager.levelGoalTime > manager.levelFinishTime) {
 			time += manager.levelGoalTime - manager.levelFinishTime + goalTimePoints;
 		} else {
-			time += manager.levelFinishTime - manager.levelGoalTime;
+			time += manager.levelGoalTime - manager.levelFinishTime;
 		}
 		
 		

@@ -154,7 +154,7 @@ public class BeachLvl31 : University
         this.workers[0].GoBack();
         //Удаляем рабочего из списка работающих на здании
         this.workers.RemoveAt(0);
-        if (this.workersWorking <= this.minWorkersToStart)
+        if (this.workersWorking < this.minWorkersToStart)
         {
             SetStatus(Status.waiting);
         }

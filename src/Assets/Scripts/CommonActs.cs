@@ -460,6 +460,10 @@ public class CommonActs : MonoBehaviour {
             }
 
             List<Waypoint2> way = makeWay(startPoint, targetWP);
+            if (way == null)
+            {
+                continue;
+            }
             float dist2 = GetWayDist(way);
 
             if (way.Count > 1)
@@ -577,6 +581,7 @@ public class CommonActs : MonoBehaviour {
                     case XmlNodeType.EndElement:
                         if (reader.Name.Equals("MenuElements"))
                         {
+                            reader.Close();
                             return localeItems;
                         }
                         break;
@@ -588,6 +593,7 @@ public class CommonActs : MonoBehaviour {
         {
             Debug.LogError("Can't find menu elements in xml file");
         }
+        reader.Close();
         return null;
     }
 }

@@ -106,7 +106,7 @@ public class Level01 : MonoBehaviour
 		missions_obj.Add(Instantiate(mission) as GameObject);
 		GameObject GO = GameObject.Find("right-top");
 		missions_obj[i].transform.parent = GO.transform;
-		missions_obj[i].transform.localRotation = new Quaternion(0,0,0,0);
+		missions_obj[i].transform.localRotation = Quaternion.identity;
 		missions_obj[i].transform.localPosition = new Vector3(poz_of_mission.x, poz_of_mission.y - i*30, -10);
 		missions_obj[i].GetComponentInChildren<TextMesh>().text = missions[i];
 	}	

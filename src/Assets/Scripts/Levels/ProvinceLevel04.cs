@@ -58,12 +58,12 @@ public class ProvinceLevel04 : AbstractLevel {
 
             if (!d1sh)
             {
-                bool allPicked = false;
+                bool allPicked = true;
                 foreach (BonusBox box in bonusBoxes)
                 {
-                    if (box == null)
+                    if (box != null)
                     {
-                        allPicked = true;
+                        allPicked = false;
                         break;
                     }
                 }

@@ -111,8 +111,8 @@ public class TraceRenderer : MonoBehaviour {
 		floatTimeSpan = span.Seconds + (span.Milliseconds/1000f);
 		if (renderingNow) {
 			span = DateTime.Now - timer;
-			floatTimeSpan = span.Seconds + (span.Milliseconds/1000f);
-			if (floatTimeSpan >= localTimeInBetween) {
+			float traceTimeSpan = span.Seconds + (span.Milliseconds/1000f);
+			if (traceTimeSpan >= localTimeInBetween) {
 				if(tracesShown[shownTracesCounter] != null){
 					GameObject go = tracesShown[shownTracesCounter];
 					Destroy(go);

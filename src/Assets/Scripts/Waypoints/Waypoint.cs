@@ -36,7 +36,7 @@ public class Waypoint : MonoBehaviour {
 		int n = 0;
 		foreach(Transform child in gameObject.transform){
 			n++;
-			if(n == partsDestroyed + 1){
+			if(n == 1){
 				Destroy(child.gameObject);
 			}
 		}
@@ -45,6 +45,7 @@ public class Waypoint : MonoBehaviour {
 
 	void OnRaschistkaStart (float time) {
 		raschistkaTime = time;
+		parts = transform.childCount;
 		raschistkaStartedTime = Time.timeSinceLevelLoad;
 		status = WPStatuses.raschistka;
 	}
@@ -77,7 +78,9 @@ public class Waypoint : MonoBehaviour {
 		newNode.name = newNodeName;
 		Waypoint wp = newNode.GetComponent<Waypoint>();
 		if(wp){
-			this.previous.next = wp;
+			if(previous){
+				this.previous.next = wp;
+			}
 			wp.previous = this.previous;
 			wp.gameObject.AddComponent("SphereCollider");
 			this.previous = wp;

@@ -49,6 +49,8 @@ public class LevelManager : MonoBehaviour {
 	private bool houseServicesChecked;
 	private GameMode prevGameMode2;
 	private GameMode prevGameMode;
+	private float prevTimeScale2;
+	private float prevTimeScale;
 	public float levelGoalTime = 50.0f;
 	public int barBecomesRedAtPrecent = 10;
 	public float goalTimeProcent = 0.3f;
@@ -354,7 +356,7 @@ public class LevelManager : MonoBehaviour {
 			int rowsCount = 12;
 			int buttonWidth = 120;
 			int buttonHeight = 20;
-			int columnsCount = Mathf.CeilToInt(Application.levelCount / rowsCount);
+			int columnsCount = Mathf.CeilToInt(Application.levelCount / (float)rowsCount);
 			int startX = Mathf.RoundToInt(Screen.width / 2 - columnsCount / 2 * buttonWidth);
 			int startY = Mathf.RoundToInt(Screen.height / 2 - rowsCount / 2 * buttonHeight);
 			for (int levelIndex = 0; levelIndex < Application.levelCount; levelIndex++) {
@@ -388,10 +390,11 @@ public class LevelManager : MonoBehaviour {
 	public void SwitchToMenuPause() {
 		if (curMode != GameMode.menuPause) {
 			prevGameMode2 = curMode;
+			prevTimeScale2 = Time.timeScale;
 			Time.timeScale = 0.0f;
 			curMode = GameMode.menuPause;
 		} else {
-			Time.timeScale = normalTimeScale;
+			Time.timeScale = prevTimeScale2;
 			curMode = prevGameMode2;
 		}
 	}
@@ -402,10 +405,11 @@ public class LevelManager : MonoBehaviour {
 		}
 		if (curMode != GameMode.dialogPause) {
 			prevGameMode = curMode;
+			prevTimeScale = Time.timeScale;
 			Time.timeScale = 0.0001f;
 			curMode = GameMode.dialogPause;
 		} else {
-			Time.timeScale = normalTimeScale;
+			Time.timeScale = prevTimeScale;
 			curMode = prevGameMode;
 		}
 	}

@@ -147,7 +147,7 @@ public class Waypoint2 : MonoBehaviour
             for (int i = 0; i < transform.GetChildCount(); i++)
             {
                 GameObject childGO = transform.GetChild(i).gameObject;
-                if (childGO != dirt.spriteObj)
+                if (dirt == null || childGO != dirt.spriteObj)
                 {
                     Destroy(childGO);
                 }

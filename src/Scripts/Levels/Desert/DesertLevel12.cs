@@ -32,7 +32,7 @@ public class DesertLevel12 : AbstractLevel {
 				if (!d2sh) {
 					d2sh = true;
 					manager.dialog.ShowDialog(2);
-				} else {
+				} else if (!manager.dialog.IsDialogPlaying) {
 					var activePlayer = BasePlayer.Instance.ActivePlayer;
 					activePlayer.GetAchivment(6);
 					EndLevel();

@@ -21,6 +21,7 @@ public class WPSphereNested : MonoBehaviour
 				if (Application.isPlaying) {
 						renderer.material = transparentMat;
 						enabled = false;
+						return;
 				}
 
 				BrokenDomik domikScript = transform.parent.GetComponent<BrokenDomik> ();

@@ -19,7 +19,7 @@ public class ProvinceLevel46 : AbstractLevel
         
 			bool mission3 = MissionFoodDelivery(2, 3);
 		
-			if (mission1 && mission2)
+			if (mission1 && mission2 && mission3)
 			{
 				EndLevel();
 			}
