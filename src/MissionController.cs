@@ -144,7 +144,7 @@ public class MissionController : MonoBehaviour
 	
     private void ReadDescriptions()
     {
-        XmlTextReader textReader = new XmlTextReader(fileWithLevelDescriptions);
+        using XmlTextReader textReader = new XmlTextReader(fileWithLevelDescriptions);
         textReader.XmlResolver = null;
         if (textReader.ReadToFollowing("levelDescriptions"))
         {
@@ -162,7 +162,6 @@ public class MissionController : MonoBehaviour
                     case XmlNodeType.EndElement:
                         if (textReader.Name == "levelDescriptions")
                         {
-                            textReader.Close();
                             return;
                         }
                         break;
@@ -174,6 +173,5 @@ public class MissionController : MonoBehaviour
         {
             Debug.LogError("can't find levels descriptions");
         }
-        textReader.Close();
     }
 }

@@ -552,7 +552,7 @@ public class CommonActs : MonoBehaviour {
 
     public static Hashtable ReadMenuElementsNames(string filename)
     {
-        XmlTextReader reader = new XmlTextReader(filename);
+        using XmlTextReader reader = new XmlTextReader(filename);
         reader.XmlResolver = null;
         Hashtable localeItems = new Hashtable();
         // parse the file and display each of the nodes.
@@ -581,7 +581,6 @@ public class CommonActs : MonoBehaviour {
                     case XmlNodeType.EndElement:
                         if (reader.Name.Equals("MenuElements"))
                         {
-                            reader.Close();
                             return localeItems;
                         }
                         break;
@@ -593,7 +592,6 @@ public class CommonActs : MonoBehaviour {
         {
             Debug.LogError("Can't find menu elements in xml file");
         }
-        reader.Close();
         return null;
     }
 }
