@@ -38,7 +38,7 @@ public abstract class AbstractLevel : MonoBehaviour
 
     private float _fireworksRndTime;
 
-    private List<AbstractWorkerAssignableBuilding> abswb = new List<AbstractWorkerAssignableBuilding>();
+    private List<AbstractWorkerAssignableBuilding> workerAssignableBuildings = new List<AbstractWorkerAssignableBuilding>();
 
     private List<House> housesLocal;
 
@@ -63,7 +63,7 @@ public abstract class AbstractLevel : MonoBehaviour
         houses.AddRange(baza.Houses);
 
 
-        abswb.AddRange(FindObjectsOfType(typeof(AbstractWorkerAssignableBuilding)) as AbstractWorkerAssignableBuilding[]);
+        workerAssignableBuildings.AddRange(FindObjectsOfType(typeof(AbstractWorkerAssignableBuilding)) as AbstractWorkerAssignableBuilding[]);
 
         manager.dialog.ShowDialog(0);
     }
@@ -468,9 +468,9 @@ public abstract class AbstractLevel : MonoBehaviour
     protected bool HireWorkers(int mission_number, int count)
     {
         int wInBuildings = 0;
-        if (abswb.Count > 0)
+        if (workerAssignableBuildings.Count > 0)
         {
-            foreach (AbstractWorkerAssignableBuilding wab in abswb)
+            foreach (AbstractWorkerAssignableBuilding wab in workerAssignableBuildings)
             {
                 if (!(wab is University)) //уунниверситет не считаем
                 {

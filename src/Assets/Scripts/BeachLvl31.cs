@@ -96,11 +96,11 @@ public class BeachLvl31 : University
             {
                 foreach (GameObject g in icons)
                 {
-                    MinerIcon mik = g.GetComponent<MinerIcon>();
+                    MinerIcon mi = g.GetComponent<MinerIcon>();
 
-                    if (mik.status == MinerIcon.MinerIconStatus.fireMiner || mik.status == MinerIcon.MinerIconStatus.miner)
+                    if (mi.status == MinerIcon.MinerIconStatus.fireMiner || mi.status == MinerIcon.MinerIconStatus.miner)
                     {
-                        mik.status = MinerIcon.MinerIconStatus.noMiner;
+                        mi.status = MinerIcon.MinerIconStatus.noMiner;
                         break;
                     }
                 }

@@ -153,14 +153,14 @@ public class BrokenBridge : MonoBehaviour
                 if(thisWP != null && repBridgWP != null){
 	                foreach(Waypoint2 wp in thisWP.neighbors){
 	                    if(wp != null && wp.status != Waypoint2.WPStatuses.isConstructionPos){
-	                        bool f = false;
+	                        bool found = false;
 	                        foreach(Waypoint2 rbwp in repBridgWP.neighbors){
 	                            if(rbwp == wp){
-	                                f = true;
+	                                found = true;
 	                                break;
 	                            }
 	                        }
-	                        if(!f){
+	                        if(!found){
 	                            repBridgWP.neighbors.Add(wp);
 	                        }
 	                    }

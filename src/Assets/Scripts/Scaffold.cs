@@ -15,10 +15,10 @@ public class Scaffold : MonoBehaviour {
     private bool buildingStarted;
 	// Use this for initialization
 	void Start () {
-        foreach (GameObject i in objectsOfScaffold)
+        foreach (GameObject item in objectsOfScaffold)
         {
-            i.active = false;
-            i.renderer.enabled = true;
+            item.active = false;
+            item.renderer.enabled = true;
         }
         if (persentOfTimeToShowAllItems + persentOfTimeToHideAllItems > 100)
         {
