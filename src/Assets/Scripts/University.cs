@@ -227,11 +227,11 @@ public class University : AbstractWorkerAssignableBuilding
             CancelWorker();
             return;
         }
-        Waypoint2 newWPGO = unusedPos[n];
+        Waypoint2 newWP = unusedPos[n];
         unusedPos.RemoveAt(n);
-        worker.target = newWPGO.GetComponent<Waypoint2>();
+        worker.target = newWP.GetComponent<Waypoint2>();
         worker.status = Worker.WorkerStatus.GoingToRepairPosition;
-        Waypoint2 wp = newWPGO.GetComponent<Waypoint2>();
+        Waypoint2 wp = newWP.GetComponent<Waypoint2>();
         if (wp == null)
         {
             Debug.LogError("Cannot get Waypoint2 component from broken domik position waypoint by \"" + gameObject.name + "\"");
@@ -355,9 +355,9 @@ public class University : AbstractWorkerAssignableBuilding
     {
         Waypoint2 bazaWP = baza.GetComponent<Waypoint2>();
         List<Waypoint2> way = CommonActs.makeWay(bazaWP, thisWP);
-        WayShowingSystem wsd = transform.parent.GetComponent<WayShowingSystem>();
+        WayShowingSystem wayShowingSystem = transform.parent.GetComponent<WayShowingSystem>();
         TraceRenderer outTr;
-        if (wsd.ShowWay(way, WayShowingSystem.WayType.simple, out outTr))
+        if (wayShowingSystem.ShowWay(way, WayShowingSystem.WayType.simple, out outTr))
         {
             outTr.Destroy();
             if (notStarted)

@@ -76,18 +76,18 @@ public class WayShowingSystem : MonoBehaviour
 				}
 			}
 		}
-		var distance = distBetweenPoints / this.speed;
+		var timeInBetween = distBetweenPoints / this.speed;
 		if (blockedWay) {
 			for (int i = 1; i < blockedWaypoints.Count; i++) {
 				HighlightBlock blockage = this.gameObject.AddComponent<HighlightBlock>();
 				blockage.Init(blockedWaypoints[i]);
 			}
 			traceRenderer = this.gameObject.AddComponent<TraceRenderer> ();
-			traceRenderer.Init(points, distance, blockedWaypoints[0], LeftTrace(type), RightTrace(type), numberOFTracesShownAtOnce);
+			traceRenderer.Init(points, timeInBetween, blockedWaypoints[0], LeftTrace(type), RightTrace(type), numberOFTracesShownAtOnce);
 			return false;
 		}		
 		traceRenderer = this.gameObject.AddComponent<TraceRenderer> ();
-		traceRenderer.Init (points, distance, LeftTrace(type), RightTrace(type), numberOFTracesShownAtOnce);
+		traceRenderer.Init (points, timeInBetween, LeftTrace(type), RightTrace(type), numberOFTracesShownAtOnce);
 		return true;
 	}
 

@@ -707,20 +707,20 @@ public class Worker : MonoBehaviour
         targetBuildingWP = null;
         init();
         target = baseWP;
-        var way01 = baseWP.transform.parent.gameObject;
-        var wayList = way01.GetComponent<WPContainer>();
-        var maxDist = float.MaxValue;
-        var closest = way01.GetComponentInChildren<Waypoint2>();
+        var wpContGO = baseWP.transform.parent.gameObject;
+        var wpCont = wpContGO.GetComponent<WPContainer>();
+        var smallestDist = float.MaxValue;
+        var closest = wpContGO.GetComponentInChildren<Waypoint2>();
 
-        foreach (var wp in wayList.AllWaypoints)
+        foreach (var wp in wpCont.AllWaypoints)
         {
             if (wp != null)
             {
                 var newDist = Vector3.Distance(wp.transform.position, transform.position);
-                if (newDist < maxDist)
+                if (newDist < smallestDist)
                 {
                     closest = wp;
-                    maxDist = newDist;
+                    smallestDist = newDist;
                 }
             }
         }
