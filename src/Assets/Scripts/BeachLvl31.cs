@@ -27,7 +27,7 @@ public class BeachLvl31 : University
         if (workersWorking > 0 && this.status == Status.production)
         {
             currentProductionTime += Time.deltaTime * (float)workersWorking;
-            this.progress = currentProductionTime / (float)this.baseWorkingTime;
+            this.progress = currentProductionTime / this.baseWorkingTime;
             this.progressBar.progress = this.progress;
         }
         if (!isSwitching)

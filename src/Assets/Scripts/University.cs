@@ -436,7 +436,7 @@ public class University : AbstractWorkerAssignableBuilding
                         ip.panelHasMinimum = true;
                         ip.minGold = minGoldPrice;
                         ip.minOre = minOrePrice;
-                        ip.Init(System.Convert.ToString(b.dialog.BuildingNames[(object)objectName]), b);
+                        ip.Init(System.Convert.ToString(b.dialog.BuildingNames[objectName]), b);
                     }
                     else
                     {
