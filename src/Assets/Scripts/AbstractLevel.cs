@@ -57,8 +57,7 @@ public abstract class AbstractLevel : MonoBehaviour
 
 
         baza = manager.BazaGO.GetComponent<Baza>();
-        GameObject dec = GameObject.Find("Decorations");
-        decorations = dec.GetComponent<Decorations>();
+        decorations = GameObject.Find("Decorations").GetComponent<Decorations>();
 
         houses.AddRange(baza.Houses);
 
@@ -101,8 +100,7 @@ public abstract class AbstractLevel : MonoBehaviour
 
             if (decorations == null)
             {
-                GameObject dec = GameObject.Find("Decorations");
-                decorations = dec.GetComponent<Decorations>();
+                decorations = GameObject.Find("Decorations").GetComponent<Decorations>();
             }
             if (decorations != null)
                 decorations.FireworkEmmiter[UnityEngine.Random.Range(0, decorations.FireworkEmmiter.Length)].emit = true;

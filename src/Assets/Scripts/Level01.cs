@@ -104,8 +104,7 @@ public class Level01 : MonoBehaviour
 	void MissionInit(int i)
 	{
 		missions_obj.Add(Instantiate(mission) as GameObject);
-		GameObject GO = GameObject.Find("right-top");
-		missions_obj[i].transform.parent = GO.transform;
+		missions_obj[i].transform.parent = GameObject.Find("right-top").transform;
 		missions_obj[i].transform.localRotation = Quaternion.identity;
 		missions_obj[i].transform.localPosition = new Vector3(poz_of_mission.x, poz_of_mission.y - i*30, -10);
 		missions_obj[i].GetComponentInChildren<TextMesh>().text = missions[i];

@@ -8,8 +8,7 @@ public class Scat : MonoBehaviour {
 	void Start () {
         parent = transform.parent;
         random = Random.Range(0.3f, 0.8f);
-        int s = Random.Range(0, 100);
-        if (s > 50)
+        if (Random.Range(0, 100) > 50)
         {
             direction = 1;
         }
