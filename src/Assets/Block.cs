@@ -21,13 +21,13 @@ public class Block : MonoBehaviour
 	{
 		if (transform.parent.GetComponent<WPContainer>().isMaze)
 		{
-			SphereCollider s = GetComponent<SphereCollider>() as SphereCollider;
+			SphereCollider s = GetComponent<SphereCollider>();
 			s.center = new Vector3(0, 0, 0);
 			s.radius = 10*.7f;
 		}
 		manager = CommonActs.GetManager(this);
 		
-		baza = manager.BazaGO.GetComponent<Baza>() as Baza;
+		baza = manager.BazaGO.GetComponent<Baza>();
 	
 		if (baza == null)
 		{
@@ -40,7 +40,7 @@ public class Block : MonoBehaviour
 
 		cleanMaxTime = manager.blockCleanTime;
 
-		thisWP = GetComponent<Waypoint2>() as Waypoint2;
+		thisWP = GetComponent<Waypoint2>();
 	}
 
 	private Waypoint2 thisWP;
@@ -59,7 +59,7 @@ public class Block : MonoBehaviour
 	{
 		if (thisWP == null)
 		{
-			thisWP = GetComponent<Waypoint2>() as Waypoint2;
+			thisWP = GetComponent<Waypoint2>();
 		}
 		if (thisWP.status == Waypoint2.WPStatuses.cleaning)
 		{

@@ -31,21 +31,21 @@ public class Dirt : MonoBehaviour
 		if (isMazeLevel)
 		{
 			gameObject.layer = 8; //ignoreraycast hack:(
-			Waypoint2 wp = GetComponent<Waypoint2>() as Waypoint2;
+			Waypoint2 wp = GetComponent<Waypoint2>();
 			wp.isDirt = false;
 			wp.isBlock = false;
 			spriteObj.layer = 8;
-			SphereCollider sc = spriteObj.AddComponent<SphereCollider>() as SphereCollider;
+			SphereCollider sc = spriteObj.AddComponent<SphereCollider>();
 			sc.isTrigger = true;
 			sc.radius = 10 * 3.5f;
 			
 
 		}
-		thisWP = GetComponent<Waypoint2>() as Waypoint2;
+		thisWP = GetComponent<Waypoint2>();
 		
 		manager = CommonActs.GetManager(this);
 		
-		baza = manager.BazaGO.GetComponent<Baza>() as Baza;
+		baza = manager.BazaGO.GetComponent<Baza>();
 		
 		
 		if (baza == null)
@@ -60,7 +60,7 @@ public class Dirt : MonoBehaviour
 
 		if (spriteObj.animation != null)
 		{
-			AnimationState animationState = spriteObj.animation["SomethingOnWater"] as AnimationState;
+			AnimationState animationState = spriteObj.animation["SomethingOnWater"];
 			if (animationState != null)
 			{
 				animationState.time = Random.Range(0, animationState.length);
@@ -83,7 +83,7 @@ public class Dirt : MonoBehaviour
 				if (shouldBeSprite > nowSprite)
 				{
 					spriteObj.renderer.material = materials[shouldBeSprite];
-					MatSwitcher matSwitcher = spriteObj.GetComponent<MatSwitcher>() as MatSwitcher;
+					MatSwitcher matSwitcher = spriteObj.GetComponent<MatSwitcher>();
 					if (matSwitcher != null)
 					{
 						if (materialsWSM.Count > shouldBeSprite && shouldBeSprite > 0)

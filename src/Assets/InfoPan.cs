@@ -77,10 +77,10 @@ public class InfoPan : MonoBehaviour
 		Label.transform.parent = transform;
 		Label.transform.localRotation = Quaternion.identity;
 		Label.transform.Translate(new Vector3(0, 0, -10));
-		MeshRenderer renderer = labelGO.GetComponent<MeshRenderer>() as MeshRenderer;
+		MeshRenderer renderer = labelGO.GetComponent<MeshRenderer>();
 		if (renderer != null)
 		{
-			TextMesh times = Label.GetComponent<TextMesh>() as TextMesh;
+			TextMesh times = Label.GetComponent<TextMesh>();
 			times.text = label;
 
 			linesBounds.Add(Label.renderer.bounds);
@@ -257,7 +257,7 @@ public class InfoPan : MonoBehaviour
 		{
 			temp.transform.Translate(Vector3.up * linesList.Count * yOffset * -0.5f);
 			
-			InfoPanLine line = temp.GetComponent<InfoPanLine>() as InfoPanLine;
+			InfoPanLine line = temp.GetComponent<InfoPanLine>();
 
 			
 			if (line != null)
@@ -274,7 +274,7 @@ public class InfoPan : MonoBehaviour
 		if (!infoPanIsCreated)
 		{
 
-			SampleSprite spriteComponent = backGO.GetComponent<SampleSprite>() as SampleSprite;
+			SampleSprite spriteComponent = backGO.GetComponent<SampleSprite>();
 			if (spriteComponent != null)
 			{
 				spriteComponent.Size = new Vector2(maxSize, (yOffset - 6) * linesList.Count);
@@ -365,7 +365,7 @@ public class InfoPan : MonoBehaviour
 		temp.transform.parent = transform;
 		temp.transform.Translate((Vector3.up * yOffset) * lNum);
 		
-		InfoPanResource tempInfoResource = temp.GetComponent<InfoPanResource>() as InfoPanResource;
+		InfoPanResource tempInfoResource = temp.GetComponent<InfoPanResource>();
 		if (tempInfoResource != null)
 		{
 			tempInfoResource.resource = res;
@@ -396,7 +396,7 @@ public class InfoPan : MonoBehaviour
 		temp.transform.localRotation = Quaternion.identity;
 		temp.transform.Translate(Vector3.forward*-10);
 		
-		InfoPanLine tempInfoLine = temp.GetComponent<InfoPanLine>() as InfoPanLine;
+		InfoPanLine tempInfoLine = temp.GetComponent<InfoPanLine>();
 
 	
 		if (tempInfoLine != null)

@@ -55,7 +55,7 @@ public class InfoPanLine : MonoBehaviour
 			GameObject theActionLabel = Instantiate(actionLabelPrefab, transform.position, Quaternion.identity) as GameObject;
 			theActionLabel.transform.parent = transform;
 			theActionLabel.transform.localRotation = Quaternion.identity;
-			actionLabelTM = theActionLabel.GetComponent<TextMesh>() as TextMesh;
+			actionLabelTM = theActionLabel.GetComponent<TextMesh>();
 			actionLabelTM.renderer.material.color = neutralNumberCol;
 			actionLabelTM.text = actionLabelSTR;
 
@@ -71,7 +71,7 @@ public class InfoPanLine : MonoBehaviour
 			GameObject temp = Instantiate(resourcePrefab, transform.position, Quaternion.identity) as GameObject;
 			temp.transform.parent = transform;
 			temp.transform.localRotation = Quaternion.identity;
-			InfoPanResource resTemp = temp.GetComponent<InfoPanResource>() as InfoPanResource;
+			InfoPanResource resTemp = temp.GetComponent<InfoPanResource>();
 			resTemp.resource = resourceAndValue.resource;
 			resTemp.hasValue = resourceAndValue.hasValue;
 			resTemp.totalValue = resourceAndValue.totalValue;

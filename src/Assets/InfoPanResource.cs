@@ -47,11 +47,11 @@ public class InfoPanResource : MonoBehaviour
 
 		manager = CommonActs.GetManager(this);
 		
-		baza = manager.BazaGO.GetComponent<Baza>() as Baza;
+		baza = manager.BazaGO.GetComponent<Baza>();
 		
 		if (valueGO != null)
 		{
-			textMesh = valueGO.GetComponent<TextMesh>() as TextMesh;
+			textMesh = valueGO.GetComponent<TextMesh>();
 			
 			if (hasValue)
 			{
@@ -70,7 +70,7 @@ public class InfoPanResource : MonoBehaviour
 	{
 		if (valueGO != null)
 		{
-			textMesh = valueGO.GetComponent<TextMesh>() as TextMesh;
+			textMesh = valueGO.GetComponent<TextMesh>();
 			
 			if (hasValue)
 			{
