@@ -80,8 +80,7 @@ public class InfoPan : MonoBehaviour
 		MeshRenderer renderer = labelGO.GetComponent<MeshRenderer>();
 		if (renderer != null)
 		{
-			TextMesh times = Label.GetComponent<TextMesh>();
-			times.text = label;
+			Label.GetComponent<TextMesh>().text = label;
 
 			linesBounds.Add(Label.renderer.bounds);
 			labelBounds = Label.renderer.bounds;

@@ -142,9 +142,8 @@ public class WaterTank : MonoBehaviour
 
     public void OnWorkerArrivedToBuildingPosition(Worker newWorker)
     {
-        Worker worker = newWorker;
         Waypoint2 waypoint = newWorker.target;
-        workers.Add(worker);
+        workers.Add(newWorker);
         CheckReadiness();
     }
 

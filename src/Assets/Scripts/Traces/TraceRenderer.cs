@@ -69,8 +69,7 @@ public class TraceRenderer : MonoBehaviour {
 		renderingNow = false;
 		for(int i = 0; i < tracesShown.Length; i++){
 			if(tracesShown[i] != null){
-				GameObject go = tracesShown[i];
-				Destroy(go);
+				Destroy(tracesShown[i]);
 			}
 		}
 		foreach (var point in localPoints) {
@@ -114,16 +113,14 @@ public class TraceRenderer : MonoBehaviour {
 			float traceTimeSpan = span.Seconds + (span.Milliseconds/1000f);
 			if (traceTimeSpan >= localTimeInBetween) {
 				if(tracesShown[shownTracesCounter] != null){
-					GameObject go = tracesShown[shownTracesCounter];
-					Destroy(go);
+					Destroy(tracesShown[shownTracesCounter]);
 				}
 				if(shownTracesCounter % 2 == 0){
 					tracesShown[shownTracesCounter] = Instantiate(leftTrace, localPoints[counter].position, localPoints[counter].rotation) as GameObject;
 				}else{
 					tracesShown[shownTracesCounter] = Instantiate(rightTrace, localPoints[counter].position, localPoints[counter].rotation) as GameObject;
 				}
-				GameObject trace = tracesShown[shownTracesCounter];
-				trace.transform.Rotate(new Vector3(90, 0, 0));
+				tracesShown[shownTracesCounter].transform.Rotate(new Vector3(90, 0, 0));
 				shownTracesCounter++;
 				if(shownTracesCounter >= tracesShown.Length){
 					shownTracesCounter = 0;
@@ -157,8 +154,7 @@ public class TraceRenderer : MonoBehaviour {
 	IEnumerator RemoveTraces () {
 		for (int i = 0; i < tracesShown.Length; i++) {
 			if (tracesShown [i] != null) {
-				GameObject go = tracesShown [i];
-				Destroy (go);
+				Destroy (tracesShown [i]);
 				yield return new WaitForSeconds(localTimeInBetween);
 			}
 		}

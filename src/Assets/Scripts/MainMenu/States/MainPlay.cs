@@ -531,9 +531,8 @@ public class MainPlay : IMainMenu
                 var rect3d = new GameObjectToScreenPoint(tl.gameObject, 0, true).Rectangle;
                 if (GuiTextList[i].text == BasePlayer.Instance.ActivePlayer.Name)
                 {
-                    Color c = selectedPlayerInListColor;
                     GUIStyle gs = new GUIStyle(_playersNameStyle);
-                    gs.normal.textColor = c;
+                    gs.normal.textColor = selectedPlayerInListColor;
                     GUI.Label(rect3d, _playersNamesList[i], gs);
                 }
                 else
