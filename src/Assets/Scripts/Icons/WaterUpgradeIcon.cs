@@ -172,14 +172,14 @@ public class WaterUpgradeIcon : AbstractHouseIcon
 			
 			if (ss.IsConstructing == false && ss.orderedConstruction == false)
 			{
-				Baza tamplier = manager.BazaGO.GetComponent<Baza> ();
+				Baza baza = manager.BazaGO.GetComponent<Baza> ();
 				
 				if (showWaterIconTransparent == false)
 				{
-					if (manager.houseWaterUpgradeGoldPrice > tamplier.goldValue ||
-						manager.houseWaterUpgradeOrePrice > tamplier.oreValue ||
+					if (manager.houseWaterUpgradeGoldPrice > baza.goldValue ||
+						manager.houseWaterUpgradeOrePrice > baza.oreValue ||
 						manager.houseWaterUpgradeWorkers > 
-								tamplier.workersAvailable + tamplier.GetFreeWorkersGOList ().Count) 
+								baza.workersAvailable + baza.GetFreeWorkersGOList ().Count) 
 					{
 						renderer.material = inaccessibleMat;
 					}

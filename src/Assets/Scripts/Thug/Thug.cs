@@ -93,10 +93,10 @@ public class Thug : MonoBehaviour
 			}
 		}
 		
-		SphereCollider boxCld = GetComponent<SphereCollider>();
-		if (boxCld)
+		SphereCollider sphereCld = GetComponent<SphereCollider>();
+		if (sphereCld)
 		{
-			boxCld.center = thug.transform.localPosition + new Vector3(0, 10, 0);
+			sphereCld.center = thug.transform.localPosition + new Vector3(0, 10, 0);
 		}
 	}
 	

@@ -47,9 +47,9 @@ public class LevelManager : MonoBehaviour {
 	private AbstractLevel _level;
 	private bool show_level_changer;
 	private bool houseServicesChecked;
-	private GameMode prevGameMode2;
+	private GameMode gameModeBeforeMenuPause;
 	private GameMode prevGameMode;
-	private float prevTimeScale2;
+	private float timeScaleBeforeMenuPause;
 	private float prevTimeScale;
 	public float levelGoalTime = 50.0f;
 	public int barBecomesRedAtPrecent = 10;
@@ -389,13 +389,13 @@ public class LevelManager : MonoBehaviour {
 
 	public void SwitchToMenuPause() {
 		if (curMode != GameMode.menuPause) {
-			prevGameMode2 = curMode;
-			prevTimeScale2 = Time.timeScale;
+			gameModeBeforeMenuPause = curMode;
+			timeScaleBeforeMenuPause = Time.timeScale;
 			Time.timeScale = 0.0f;
 			curMode = GameMode.menuPause;
 		} else {
-			Time.timeScale = prevTimeScale2;
-			curMode = prevGameMode2;
+			Time.timeScale = timeScaleBeforeMenuPause;
+			curMode = gameModeBeforeMenuPause;
 		}
 	}
 

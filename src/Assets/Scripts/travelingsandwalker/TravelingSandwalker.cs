@@ -4,12 +4,12 @@ public class TravelingSandwalker : MonoBehaviour
 {
 	public University movingTriggerBilding;
 	public Workshop workshop;
-	SimpleObjectMover som;
+	SimpleObjectMover mover;
 	bool startMove = true;
 		
 	void Start()
 	{
-		som = GetComponent<SimpleObjectMover>();
+		mover = GetComponent<SimpleObjectMover>();
 		animation["Take 001"].normalizedSpeed = 1.3f;
 	}
 	
@@ -17,7 +17,7 @@ public class TravelingSandwalker : MonoBehaviour
 	{
 		if(movingTriggerBilding && movingTriggerBilding.isBuild || workshop && workshop.payed)
 		{
-			if(som)
+			if(mover)
 			{
 
 				if(startMove)//чтобы это делал только 1 раз
@@ -33,9 +33,9 @@ public class TravelingSandwalker : MonoBehaviour
 					rbody.useGravity = false;
 					rbody.mass = 70;
 					BaseAudioSystem.Instance.PlaySound(BaseAudioSystem.SoundSamples.Peskohod, true, true);
-					som.GoToDestinationWP ();
+					mover.GoToDestinationWP ();
 				}
-				if(!som.arrived && !som.blocked)
+				if(!mover.arrived && !mover.blocked)
 				{
 					if(!animation.isPlaying) animation.Play();
 				}

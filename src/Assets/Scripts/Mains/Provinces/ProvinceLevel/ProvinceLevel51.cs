@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class ProvinceLevel51 : AbstractLevel {
     private readonly List<PowerPlant> pps = new List<PowerPlant>();
-    private readonly List<WindmillStateSwitcher> wsss = new List<WindmillStateSwitcher>();
+    private readonly List<WindmillStateSwitcher> windmills = new List<WindmillStateSwitcher>();
     private readonly List<Waypoint2> blocks = new List<Waypoint2>();
 
     protected override void Start() {
@@ -16,7 +16,7 @@ public class ProvinceLevel51 : AbstractLevel {
                 pps.Add(pp);
             }
             else if (wss != null) {
-                this.wsss.Add(wss);
+                this.windmills.Add(wss);
             } else if (wayPoint.isBlock) this.blocks.Add(wayPoint);
         }
     }
@@ -35,7 +35,7 @@ public class ProvinceLevel51 : AbstractLevel {
     }
 
     private bool Mission1() {
-        foreach (var turbine in wsss)
+        foreach (var turbine in windmills)
         {
             if (!turbine.isBuild)
             {
