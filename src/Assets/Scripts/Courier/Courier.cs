@@ -419,14 +419,14 @@ public class Courier : MonoBehaviour
                         if (persStatus == PersStatus.Forward && prevStatus == PersStatus.Dostavka && nextWP == target)
                         {
                             waitingMaxTime = manager.timeInHouse;
-                            DeliveriesManager thugFromWP = haveNeedWP.GetComponent<DeliveriesManager>();
-                            if (thugFromWP == null)
+                            DeliveriesManager houseDM = haveNeedWP.GetComponent<DeliveriesManager>();
+                            if (houseDM == null)
                             {
                                 Debug.LogError("Have Need waypoint haven't \"Domik\" component");
                             }
                             else
                             {
-                                OnCourierEarned(thugFromWP.deliveryRate);
+                                OnCourierEarned(houseDM.deliveryRate);
                             }
                             if (!isCatamaran)
                             
@@ -564,14 +564,14 @@ public class Courier : MonoBehaviour
                     {
                         waitingMaxTime = manager.timeInHouse;
                         cargo = PossibleCargo.none;
-                        DeliveriesManager thugFromWP = haveNeedWP.GetComponent<DeliveriesManager>();
-                        if (thugFromWP == null)
+                        DeliveriesManager houseDM = haveNeedWP.GetComponent<DeliveriesManager>();
+                        if (houseDM == null)
                         {
                             Debug.LogError("Have Need waypoint haven't \"Domik\" component");
                         }
                         else
                         {
-                            OnCourierEarned(thugFromWP.deliveryRate);
+                            OnCourierEarned(houseDM.deliveryRate);
                         }
 						
                             
@@ -614,17 +614,17 @@ public class Courier : MonoBehaviour
                         waitingMaxTime = manager.timeInHouse;
                         cargo = PossibleCargo.none;
                         GoBack();
-                        DeliveriesManager thugFromWP = haveNeedWP.GetComponent<DeliveriesManager>();
-                        if (thugFromWP == null)
+                        DeliveriesManager houseDM = haveNeedWP.GetComponent<DeliveriesManager>();
+                        if (houseDM == null)
                         {
                             Debug.LogError("Have Need waypoint haven't \"DeliveriesManager\" component");
                         }
                         else
                         {
-                            OnCourierEarned(thugFromWP.deliveryOnceRate);
-                            thugFromWP.prevStatus = thugFromWP.status;
-                            thugFromWP.status = DeliveriesManager.DeliveriesManagerStatuses.defaultStatus;
-                            thugFromWP.foodDeliveryAmount++;
+                            OnCourierEarned(houseDM.deliveryOnceRate);
+                            houseDM.prevStatus = houseDM.status;
+                            houseDM.status = DeliveriesManager.DeliveriesManagerStatuses.defaultStatus;
+                            houseDM.foodDeliveryAmount++;
                         }
 						
                             
@@ -642,17 +642,17 @@ public class Courier : MonoBehaviour
                     else if (persStatus == PersStatus.Pickup)
                     {
                         cargo = PossibleCargo.oreChunk;
-                        Mine thug = target.GetComponent<Mine>();
+                        Mine mine = target.GetComponent<Mine>();
                         ZavalOreChunkIcon oreChunk = target.oreChunkBag;
-                        if (thug)
+                        if (mine)
                         {
-                            if (thug.oreChunksStoring <= 0)
+                            if (mine.oreChunksStoring <= 0)
                             {
                                 cargo = PossibleCargo.none;
                                 GoBack();
                                 return;
                             }
-                            cargoAmount = thug.oreAmount;
+                            cargoAmount = mine.oreAmount;
                         }
                         else if (oreChunk)
                         {
@@ -808,20 +808,20 @@ public class Courier : MonoBehaviour
     private void GoBack()
     {
 
-        GameObject bandit = target.transform.parent.gameObject;
-        Transform thug = bandit.GetComponentInChildren<Transform>();
-        float dist = Vector3.Distance(thug.transform.position, baza.transform.position);
+        GameObject targetParent = target.transform.parent.gameObject;
+        Transform nearestWP = targetParent.GetComponentInChildren<Transform>();
+        float dist = Vector3.Distance(nearestWP.transform.position, baza.transform.position);
 
-        foreach (Transform wp in bandit.transform)
+        foreach (Transform wp in targetParent.transform)
         {
             float newDist = Vector3.Distance(wp.transform.position, transform.position);
             if (newDist < dist)
             {
                 dist = newDist;
-                thug = wp;
+                nearestWP = wp;
             }
         }
-        way = CommonActs.makeWay(thug.GetComponent<Waypoint2>(), baza);
+        way = CommonActs.makeWay(nearestWP.GetComponent<Waypoint2>(), baza);
         target = baza;
         startNewWay();
         if (way.Count > 1)
@@ -1125,7 +1125,7 @@ public class Courier : MonoBehaviour
 
     private void MoveToWP(Waypoint2 nextWP)
     {
-        bool test = false;
+        bool placedOnNextWP = false;
         if (way.Count > 0)
         {
             Vector3 direction = nextWP.transform.position - transform.position;
@@ -1136,10 +1136,10 @@ public class Courier : MonoBehaviour
             {
                 transform.position = nextWP.transform.position;
                 transform.LookAt(way[0].transform.position);
-                test = true;
+                placedOnNextWP = true;
             }
         }
-        if (!test)
+        if (!placedOnNextWP)
         {
             transform.LookAt(nextWP.transform.position);
         }
