@@ -17,7 +17,7 @@ public class MinerIcon : MonoBehaviour
 	private LevelManager manager;
 	private float infoPanTimer = 0;
 	private float infoPanTime = 2.0f;
-	private AbstractWorkerAssignableBuilding abstr = null;
+	private AbstractWorkerAssignableBuilding building = null;
 	private DefHighlight highlight = null;
 	
 	public enum MinerIconStatus
@@ -33,16 +33,16 @@ public class MinerIcon : MonoBehaviour
 	{
 		mine = transform.parent.GetComponent<Mine>();
 		
-		 abstr = transform.parent.GetComponent<AbstractWorkerAssignableBuilding>();
+		 building = transform.parent.GetComponent<AbstractWorkerAssignableBuilding>();
 		
-		if (abstr == null)
+		if (building == null)
 		{
 			Debug.LogError("null!!");
 		}
 		
 		status = MinerIcon.MinerIconStatus.noMiner;
 		
-		highlight = abstr.GetComponent<DefHighlight>();
+		highlight = building.GetComponent<DefHighlight>();
 		
 		if (!manager){manager = CommonActs.GetManager(this);}
 	}
@@ -107,7 +107,7 @@ public class MinerIcon : MonoBehaviour
 		{
 			BaseAudioSystem.Instance.PlaySound(BaseAudioSystem.SoundSamples.Click, true);
 			highlight.SendMessage("OnMouseDown");
-			if ( abstr.OnNoWorkerIconClicked(this) )
+			if ( building.OnNoWorkerIconClicked(this) )
 			{
 				if (mine != null)
 				{
@@ -161,7 +161,7 @@ public class MinerIcon : MonoBehaviour
 		else if (status == MinerIcon.MinerIconStatus.miner)
 		{
 			BaseAudioSystem.Instance.PlaySound(BaseAudioSystem.SoundSamples.Click, true);
-			abstr.OnFilledWorkerIconClicked(this);
+			building.OnFilledWorkerIconClicked(this);
 		}
 	}
 	
