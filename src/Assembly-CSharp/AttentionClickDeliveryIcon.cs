@@ -7,12 +7,12 @@ public class AttentionClickDeliveryIcon : AbstractAttentionIcon
 	protected override void Start()
 	{
 		base.Start();
-		var parentTransform = transform.parent.gameObject;
-		market = parentTransform.GetComponent<Market>();
-		while (market == null && parentTransform.transform.parent != null)
+		var parentGO = transform.parent.gameObject;
+		market = parentGO.GetComponent<Market>();
+		while (market == null && parentGO.transform.parent != null)
 		{
-			parentTransform = parentTransform.transform.parent.gameObject;
-			market = parentTransform.GetComponent<Market>();
+			parentGO = parentGO.transform.parent.gameObject;
+			market = parentGO.GetComponent<Market>();
 		}
 	}
 
