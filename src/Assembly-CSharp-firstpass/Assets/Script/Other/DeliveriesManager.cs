@@ -271,11 +271,11 @@ public class DeliveriesManager : MonoBehaviour
         }
 		
         Market market = FindObjectOfType(typeof(Market)) as Market;
-        Waypoint2 bazaWP = market ? market.GetComponent<Waypoint2>() : null;
+        Waypoint2 marketWP = market ? market.GetComponent<Waypoint2>() : null;
 
         importantPoints.Clear();
         constructedWay = new List<Waypoint2>();
-        if (!redrawConstructedWay(bazaWP)){
+        if (!redrawConstructedWay(marketWP)){
 	        status = prevStatus;
             return false;
         }
