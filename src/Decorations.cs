@@ -309,15 +309,15 @@ public class Decorations : MonoBehaviour
         {
             case 1:
                 result.x = DefZ;
-                int randy = Random.Range(0, 600);
-                result.y = DefY + 300 - randy;
-                result.z = DefZ + 300 - randy;
+                int randomOffset = Random.Range(0, 600);
+                result.y = DefY + 300 - randomOffset;
+                result.z = DefZ + 300 - randomOffset;
                 break;
             case 2:
                 result.x = DefY;
-                int randy2 = Random.Range(0, 600);
-                result.y = DefY + 300 - randy2;
-                result.z = DefZ + 300 - randy2;
+                int randomOffset2 = Random.Range(0, 600);
+                result.y = DefY + 300 - randomOffset2;
+                result.z = DefZ + 300 - randomOffset2;
                 break;
             case 3:
                 result.y = DefY + 300;
