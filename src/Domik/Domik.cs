@@ -57,8 +57,7 @@ public class Domik : MonoBehaviour {
             deliveryOnceRate = manager.defaultDeliveryOnceRate;
 
             if (backPane == null) {
-                BackPane aa = FindObjectOfType(typeof(BackPane)) as BackPane;
-                backPane = aa.collider;
+                backPane = (FindObjectOfType(typeof(BackPane)) as BackPane).collider;
             }
 
             possibleWays.Clear();
@@ -136,10 +135,9 @@ public class Domik : MonoBehaviour {
                         }
                         OnWaySelectEnd();
                     } else if (Input.GetMouseButton(0)) {  //если же кликнуто где-то мимо, то проверяем не выбран ли какой-то другой домик, чтобы отменить на нем выбор маршрута
-                        House[] aa = baza.GetDomiks();
-                        foreach (House bb in aa) {
-                            if (bb != this) {
-                                if (bb.highlight.IsSelected) {
+                        foreach (House house in baza.GetDomiks()) {
+                            if (house != this) {
+                                if (house.highlight.IsSelected) {
                                     OnWaySelectEnd();
                                 }
                             }
@@ -283,8 +281,7 @@ public class Domik : MonoBehaviour {
             lineRend.SetWidth(LineDefaultWidth, LineDefaultWidth);
         }
 
-        List<GameObject> fcL = baza.GetFreeCouriersGOList();
-        if (fcL.Count > 0 || baza.couriersAvailable>0) {
+        if (baza.GetFreeCouriersGOList().Count > 0 || baza.couriersAvailable>0) {
             haveFreeCourier = true;
         } else {
             haveFreeCourier = false;
@@ -298,8 +295,7 @@ public class Domik : MonoBehaviour {
     void OnWaySelectEnd() {
 
         foreach (Transform chld in transform) {
-            LineRenderer lineRenderTemp = chld.gameObject.GetComponent<LineRenderer>();
-            if (lineRenderTemp) {
+            if (chld.gameObject.GetComponent<LineRenderer>()) {
                 Destroy(chld.gameObject);
             }
         }

@@ -51,9 +51,7 @@ public class WindmillStateSwitcher : AbstractStateSwitcher
 		
 		public override void OrderConstruction()
 		{
-			bool buildOrd = baza.AssignWorkersToRepair (GetComponent<Waypoint2>(), manager.workersToRepairWindmill, manager.windmillRepairingOre, manager.windmillRepairingGold);
-
-			if (buildOrd)
+			if (baza.AssignWorkersToRepair (GetComponent<Waypoint2>(), manager.workersToRepairWindmill, manager.windmillRepairingOre, manager.windmillRepairingGold))
 				orderedConstruction = true;
 
 		}

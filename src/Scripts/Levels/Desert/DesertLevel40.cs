@@ -19,8 +19,7 @@ public class DesertLevel40 : AbstractLevel {
 	private bool Mission3 () {
 		if (MissionBuild(2, lightningAttractor)) {
 			if (decorations == null) {
-				GameObject tttdad = GameObject.Find("Decorations");
-				decorations = tttdad.GetComponent<Decorations>();
+				decorations = GameObject.Find("Decorations").GetComponent<Decorations>();
 			}
 			if (decorations != null && !decorations.FixedLightning) {
 				decorations.FixedLightning = true;
