@@ -5,12 +5,12 @@ public class ProvinceLevel53 : AbstractLevel
     private bool m1;
     private bool m2;
     private bool m3;
-    private Mine[] mine;
+    private Mine[] mines;
 
     protected override void Start() {
         base.Start();
 
-        this.mine = FindObjectsOfType(typeof(Mine)) as Mine[];
+        this.mines = FindObjectsOfType(typeof(Mine)) as Mine[];
         MissionShopping(2, 3);
     }
 
@@ -31,7 +31,7 @@ public class ProvinceLevel53 : AbstractLevel
     }
 
     private bool Mission1() {
-        foreach (var mine in this.mine)
+        foreach (var mine in this.mines)
         {
             if (!mine.isBuild) {
                 return false;

@@ -5,7 +5,7 @@ public class SeaLevel19 : AbstractLevel
 	public University park;
 	public University palace;
 	
-	bool d2sh;
+	bool d1sh;
 
 	protected override void Update() 
 	{
@@ -18,8 +18,8 @@ public class SeaLevel19 : AbstractLevel
 
 			if (mission1 && mission2 && mission3)
 			{
-				if (!this.d2sh) {
-					this.d2sh = true;
+				if (!this.d1sh) {
+					this.d1sh = true;
 					this.manager.dialog.ShowDialog(1);
 	                var player = BasePlayer.Instance.ActivePlayer;
 	                player.GetAchivment(5);

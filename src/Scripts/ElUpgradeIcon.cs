@@ -265,15 +265,15 @@ public class ElUpgradeIcon : AbstractHouseIcon
 	}
 	
 	override protected IEnumerator checkWay() {
-		Transform weitTrans = transform.parent;
-		while (weitTrans.transform.parent != null 
-		       && weitTrans.GetComponent<Waypoint2>() == null) {
-			weitTrans = weitTrans.transform.parent;
+		Transform WPtransform = transform.parent;
+		while (WPtransform.transform.parent != null 
+		       && WPtransform.GetComponent<Waypoint2>() == null) {
+			WPtransform = WPtransform.transform.parent;
 		}
 		while (true) {
 			
 			List<Waypoint2> blocks = CommonActs.CheckWayIsPassable (
-			CommonActs.makeWay (manager.BazaGO.GetComponent<Waypoint2> (), weitTrans.GetComponent<Waypoint2> ()));
+			CommonActs.makeWay (manager.BazaGO.GetComponent<Waypoint2> (), WPtransform.GetComponent<Waypoint2> ()));
 			if (blocks.Count > 0) {
 				wayClear = false;
 			} else {

@@ -137,14 +137,14 @@ public class Statistics : MonoBehaviour
 	public void CalcStats()
 	{
 		
-		int cc = 0;
+		int trophyCount = 0;
 		foreach(bool b in BasePlayer.Instance.ActivePlayer.trophys) {
 			if ( b ) {
-				cc++;
+				trophyCount++;
 			}
 		}
 		
-		if ( cc == 19 ) {
+		if ( trophyCount == 19 ) {
 			BasePlayer.Player player = BasePlayer.Instance.ActivePlayer;
 			player.GetAchivment(19);
 		}

@@ -39,9 +39,9 @@ public class WindmillStateSwitcher : AbstractStateSwitcher
 
 				}else
 				{
-					int dd = Mathf.RoundToInt(timer/constructionTime*(parts.Count-1));
-                    if (dd > 0) spriteObj.layer = 8;
-					parts[dd].layer = 0;
+					int partIndex = Mathf.RoundToInt(timer/constructionTime*(parts.Count-1));
+                    if (partIndex > 0) spriteObj.layer = 8;
+					parts[partIndex].layer = 0;
 				}
 				
 			}

@@ -15,13 +15,13 @@ public class PlaneAirport : MonoBehaviour
 
 	public GameObject shadow;
 
-	private Transform pl ;
+	private Transform shadowTransform ;
 	University university;
 
 	void Start () 
 	{
 		startY = transform.position.y;
-		pl = shadow.transform;
+		shadowTransform = shadow.transform;
 		CommonActs.SetLayerRecursively(gameObject, 8);
 		university = transform.parent.GetComponent<University> ();
 		timer = 0;
@@ -56,7 +56,7 @@ public class PlaneAirport : MonoBehaviour
 						transform.rotation = Quaternion.Lerp(startRotation, finalRotation, Time.deltaTime*timeToRotate);
 					}
 				}
-				shadow.transform.rotation = pl.rotation;
+				shadow.transform.rotation = shadowTransform.rotation;
 				shadow.transform.position = transform.position + new Vector3 (0f, startY - transform.position.y, 0f);
 				shadow.renderer.material.SetFloat("_Alpha", (transform.position.y-startY)/height);
 			}
