@@ -18,8 +18,8 @@ public class SeaLevel13 : AbstractLevel
     {
         if (manager.curMode != LevelManager.GameMode.levelCompleted)
         {
-            var mission1 = MissionRepair(1);
-            var mission2 = Mission2();
+            var mission2 = MissionRepair(1);
+            var mission1 = Mission1();
             var mission3 = EarnGold(2);
 
             if (mission1 && mission2 && mission3) {
@@ -32,7 +32,7 @@ public class SeaLevel13 : AbstractLevel
         base.Update();
     }
 
-	bool Mission1()
+	bool Mission2()
 	{
 		foreach (House house in this.houses)
 		{
@@ -43,7 +43,7 @@ public class SeaLevel13 : AbstractLevel
 		return true;
 	}
 	
-	bool Mission2()
+	bool Mission1()
 	{
 		foreach (Waypoint2 wp in this.blockedWPs)
 		{	

@@ -21,9 +21,9 @@ public class SeaLevel18 : AbstractLevel
     protected override void Update()
     {
         if (manager.curMode != LevelManager.GameMode.levelCompleted) {
-            var mission0 = Mission1();
-            var mission1 = MissionElUpgrade(1, 4);
             var mission2 = Mission3();
+            var mission1 = MissionElUpgrade(1, 4);
+            var mission0 = Mission1();
 
             if (mission0 && mission1 && mission2) EndLevel();
         }
@@ -31,7 +31,7 @@ public class SeaLevel18 : AbstractLevel
         base.Update();
     }
 
-    bool Mission3()
+    bool Mission1()
     {
         foreach (var wp in this.blockedWPs)
         {
@@ -42,7 +42,7 @@ public class SeaLevel18 : AbstractLevel
         return true;
     }
 
-    private bool Mission1() {
+    private bool Mission3() {
         if (!this.building1.isBuild) {
             return false;
         }

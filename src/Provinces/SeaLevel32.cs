@@ -7,7 +7,7 @@ public class SeaLevel32 : AbstractLevel
     public House hugoHouse;
     private bool d2sh;
     private bool d1sh;
-    private bool m1;
+    private bool m3;
     private readonly List<Waypoint2> blockedWPs = new List<Waypoint2>();
 
     protected override void Start()
@@ -26,16 +26,16 @@ public class SeaLevel32 : AbstractLevel
     {
         if (this.manager.curMode != LevelManager.GameMode.levelCompleted)
         {
-            if (!this.m1) this.m1 = Mission1();
-            var mission1 = MissionRepair(1);
-            var mission2 = Mission3();
+            if (!this.m3) this.m3 = Mission3();
+            var mission2 = MissionRepair(1);
+            var mission1 = Mission1();
 
-            if (this.m1 && !this.d1sh)
+            if (this.m3 && !this.d1sh)
             {
                 this.d1sh = true;
                 this.manager.dialog.ShowDialog(1);
             }
-            if (mission1 && this.m1 && mission2)
+            if (mission2 && this.m3 && mission1)
             {
                 if (!this.d2sh) {
                     this.d2sh = true;
@@ -48,7 +48,7 @@ public class SeaLevel32 : AbstractLevel
         base.Update();
     }
 
-    bool Mission1()
+    bool Mission3()
     {
         var deliveriesManager = this.hugoHouse.GetComponent<DeliveriesManager>();
         if (deliveriesManager.foodDeliveryAmount > 0)
@@ -61,7 +61,7 @@ public class SeaLevel32 : AbstractLevel
         return false;
     }
     
-    bool Mission3()
+    bool Mission1()
     {
         if (blockedWPs.Any(wp => wp.isBlock))
         {
