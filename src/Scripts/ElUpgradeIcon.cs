@@ -98,7 +98,7 @@ public class ElUpgradeIcon : AbstractHouseIcon
 										} else if ((ss.currentState == House.HouseStates.broken)
                                                  || (ss.currentState == House.HouseStates.simple)
                                                  || (ss.currentState == House.HouseStates.waterUpgraded)
-                                                 || (ss.currentState == 0)) {
+                                                 || (ss.currentState == House.HouseStates.unbuilt)) {
                                                 if (showElIconTransparent) {
                                                         renderer.material = transparentMat;
                                                         Debug.Log("el transparent");
@@ -115,7 +115,7 @@ public class ElUpgradeIcon : AbstractHouseIcon
 								} else if (ss.currentState == House.HouseStates.simple
 										|| ss.currentState == House.HouseStates.waterUpgraded
 										|| ss.currentState == House.HouseStates.broken
-										|| ss.currentState == 0) {
+										|| ss.currentState == House.HouseStates.unbuilt) {
 
                                         if (showElIconTransparent) {
                                                 renderer.material = transparentMat;

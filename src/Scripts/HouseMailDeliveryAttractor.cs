@@ -18,7 +18,7 @@ public class HouseMailDeliveryAttractor : AbstractAttentionIcon
         if (deliveriesManager.status == DeliveriesManager.DeliveriesManagerStatuses.haveMail
             && !house.highlight.IsSelected
             && house.status != House.HouseStates.broken
-            && house.status != 0
+            && house.status != House.HouseStates.unbuilt
             && !deliveriesManager.isMailSenderClicked
             && deliveriesManager.recieverDM != null
             && !deliveriesManager.recieverDM.MailCourierSend) {
